@@ -1,0 +1,63 @@
+using System;
+using lcdButtonConfigParser.Xml.Elements;
+
+namespace lcdButtonConfigParser.Xml.Attributes
+{
+    /// <summary>
+    /// Width in pixels, written in decimal or with a 0x prefix; an invalid text is logged and
+    /// leaves Value at 0.
+    /// </summary>
+    internal class WidthAttribute : AttributeXml
+    {
+        public int Value { get; private set; }
+        private string text;
+
+        public WidthAttribute(XmlLogReader logReader)
+        {
+            text = logReader.Reader.Value;
+
+            string lower = text.Trim().ToLower();
+            int value;
+
+            try
+            {
+                // ToUInt16 rejects signs and values above 65535, so the result is never negative.
+                value = Convert.ToUInt16(lower, 10);
+            }
+            catch (Exception exNumber)
+            {
+                try
+                {
+                    lower.Substring(lower.IndexOf("0x") + 2);
+                    // When the text has no "0x", IndexOf gives -1 and +2 skips the first two
+                    // characters instead.
+                    value = Convert.ToUInt16(lower.Substring(lower.IndexOf("0x") + 2), 16);
+                }
+                catch (Exception exHex)
+                {
+                    logReader.addLogIncorrectAttributeValue();
+                    return;
+                }
+            }
+
+            if (value < 0)
+            {
+                logReader.addLogIncorrectAttributeValue();
+                return;
+            }
+
+            this.Value = value;
+        }
+
+        public WidthAttribute()
+        {
+            text = "";
+            this.Value = 0;
+        }
+
+        public string getText()
+        {
+            return text;
+        }
+    }
+}

@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using lcdButtonConfigParser.Xml.Attributes;
+
+namespace lcdButtonConfigParser.Xml.Elements
+{
+    /// <summary>
+    /// element: Button
+    /// przechowuje dane pojedynczego przycisku
+    /// </summary>
+    class ButtonElement : Element
+    {
+        public MarginAttribute AttrMargin { get; private set; }
+        public HeightAttribute AttrHeight { get; private set; }
+        public WidthAttribute AttrWidth { get; private set; }
+
+        public LabelElement ElemLabel { get; private set; }
+        public ImageElement ElemImageOn { get; private set; }
+        public ImageElement ElemImageOff { get; private set; }
+        public Element ElemButtonType { get; private set; }
+
+
+        /// <summary>
+        /// konstruktor na podstawie dokumentu
+        /// </summary>
+        /// <param name="logReader">reader i logi</param>
+        public ButtonElement(XmlLogReader logReader)
+        { buildObject(logReader); }
+
+
+        /// <summary>
+        /// zwraca tablicę bajtów
+        /// </summary>
+        /// <returns>tablica bajtów</returns>
+        public Byte[] ToBytes()
+        {
+            List<Byte> list = new List<Byte>();
+            //body
+            // boundsRect, type, content[9]
+            list.AddRange(Utils.coordToBytes((UInt16)AttrMargin.Value[0], (UInt16)AttrMargin.Value[1], (UInt16)AttrWidth.Value, (UInt16)AttrHeight.Value));
+
+            switch (ElemButtonType.ToString())
+            {
+                // A missing or unrecognised type is written as an empty button.
+                case EmptyButtonTag:
+                default:
+                        list.Add(0xB4);list.AddRange(new Byte[9]);
+                        break;
+                case IndepButtonTag:
+                        list.Add(0xB5);  list.Add(((IndepButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((IndepButtonElement)ElemButtonType).AttrMbBit.Value);  list.AddRange(new Byte[7]);
+                        break;
+                case IndepAutoOffButtonTag:
+                        // 16-bit values are written low byte first: an AutoOff of 300 gives 0x2C,
+                        // 0x01.
+                        list.Add(0xB6);  list.Add(((IndepButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((IndepButtonElement)ElemButtonType).AttrMbBit.Value);  list.Add((Byte)((IndepAutoOffButtonElement)ElemButtonType).AttrAutoOff.Value);  list.Add((Byte)(((IndepAutoOffButtonElement)ElemButtonType).AttrAutoOff.Value >> 8)); list.AddRange(new Byte[5]);
+                        break;
+                case ValueButtonTag:
+                        // Value is signed; -1 is written as 0xFF, 0xFF.
+                        list.Add(0xB7);  list.Add(((ValueButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add((Byte)((ValueButtonElement)ElemButtonType).AttrValue.Value);  list.Add((Byte)(((ValueButtonElement)ElemButtonType).AttrValue.Value >> 8)); list.AddRange(new Byte[6]);
+                        break;
+                case BlindButtonTag:
+                        list.Add(0xB8);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbBit.Value);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbRegisterResp.Value);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbBitResp.Value); list.Add((Byte)((BlindButtonElement)ElemButtonType).AttrAutoOff.Value);  list.Add((Byte)(((BlindButtonElement)ElemButtonType).AttrAutoOff.Value >> 8)); list.AddRange(new Byte[3]);
+                        break;
+                case RockerButtonTag:
+                        // The rocker uses all 9 content bytes, so no padding follows.
+                        list.Add(0xBA);  list.Add(((RockerButtonElement)ElemButtonType).AttrMbRegister.Value); list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrStep.Value);  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrFastStep.Value);  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrMinimum.Value);  list.Add((Byte)(((RockerButtonElement)ElemButtonType).AttrMinimum.Value >> 8));  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrMaximum.Value);  list.Add((Byte)(((RockerButtonElement)ElemButtonType).AttrMaximum.Value >> 8));  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrStepTime.Value);  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrTimeToFastStep.Value);
+                        break;
+                case SceneButtonTag:
+                    {
+                        Object localId = ((SceneButtonElement)ElemButtonType).AttrSceneTargetId;
+                        // A scene target without a resolved id is written as an empty button
+                        // rather than a scene button.
+                        if (localId != null)
+                        {
+                            list.Add(0xB0);  list.Add((Byte)(int)localId); list.AddRange(new Byte[8]);
+                        }
+                        else
+                        {
+                            list.Add(0xB4); list.AddRange(new Byte[9]);
+                        }
+                        break;
+                    }
+                case PassButtonTag:
+                        list.Add(0xB1);  list.Add((Byte)((PassButtonElement)ElemButtonType).AttrValue.Value); list.AddRange(new Byte[8]);
+                        break;
+                case PassClearButtonTag:
+                        list.Add(0xB2); list.AddRange(new Byte[9]);
+                        break;
+                case PassConfirmButtonTag:
+                        list.Add(0xB3); list.AddRange(new Byte[9]);
+                        break;
+            }
+
+            return list.ToArray();
+        }
+
+
+        /// <summary>
+        /// zwraca tag elementu
+        /// </summary>
+        /// <returns>tag</returns>
+        public override String ToString()
+        { return ButtonTag; }
+
+        /// <summary>
+        /// odczytuje właściwości elementu
+        /// </summary>
+        /// <param name="logReader">log</param>
+        private void buildObject(XmlLogReader logReader)
+        {
+            int current_depth = logReader.Reader.Depth;
+            readAttributes(logReader);
+            logReader.Reader.Read();
+            while (logReader.Reader.Depth > current_depth)
+            {
+                switch (logReader.Reader.Name)
+                {
+                    #region type
+                    case EmptyButtonTag:
+                        {
+                            Element button = new EmptyButtonElement(logReader.getElementLogReader());
+                            // Only the first type element is kept; later ones are parsed, then
+                            // logged as repeats.
+                            if (ElemButtonType == null) ElemButtonType = button; else logReader.addLogElementRepeate(button);
+                            break;
+                        }
+                    case SceneButtonTag:
+                        {
+                            Element button = new SceneButtonElement(logReader.getElementLogReader());
+                            if (ElemButtonType == null) ElemButtonType = button; else logReader.addLogElementRepeate(button);
+                            break;
+                        }
+                    case PassButtonTag:
+                        {
+                            Element button = new PassButtonElement(logReader.getElementLogReader());
+                            if (ElemButtonType == null) ElemButtonType = button; else logReader.addLogElementRepeate(button);
+                            break;
+                        }
+                    case PassClearButtonTag:
+                        {
+                            Element button = new PassClearButtonElement(logReader.getElementLogReader());
+                            if (ElemButtonType == null) ElemButtonType = button; else logReader.addLogElementRepeate(button);
+                            break;
+                        }
+                    case PassConfirmButtonTag:
+                        {
+                            Element button = new PassConfirmElement(logReader.getElementLogReader());
+                            if (ElemButtonType == null) ElemButtonType = button; else logReader.addLogElementRepeate(button);
+                            break;
+                        }
+                    case IndepButtonTag:
+                        {
+                            Element button = new IndepButtonElement(logReader.getElementLogReader());
+                            if (ElemButtonType == null) ElemButtonType = button; else logReader.addLogElementRepeate(button);
+                            break;
+                        }
+                    case IndepAutoOffButtonTag:
+                        {
+                            Element button = new IndepAutoOffButtonElement(logReader.getElementLogReader());
+                            if (ElemButtonType == null) ElemButtonType = button; else logReader.addLogElementRepeate(button);
+                            break;
+                        }
+                    case ValueButtonTag:
+                        {
+                           Element button = new ValueButtonElement(logReader.getElementLogReader());
+                           if (ElemButtonType == null) ElemButtonType = button; else logReader.addLogElementRepeate(button);
+                            break;
+                        }
+                    case BlindButtonTag:
+                        {
+                            Element button = new BlindButtonElement(logReader.getElementLogReader());
+                            if (ElemButtonType == null) ElemButtonType = button; else logReader.addLogElementRepeate(button);
+                            break;
+                        }
+                    case RockerButtonTag:
+                        {
+                            Element button = new RockerButtonElement(logReader.getElementLogReader());
+                            if (ElemButtonType == null) ElemButtonType = button; else logReader.addLogElementRepeate(button);
+                            break;
+                        }
+                    #endregion
+                    #region label / image
+                    case LabelTag:
+                        {
+                            Element label = new LabelElement(logReader.getElementLogReader(), this);
+                            if (ElemLabel == null) ElemLabel = (LabelElement)label; else logReader.addLogElementRepeate(label);
+                            break;
+                        }
+                    case ImageTag:
+                        {
+                            // The image gets the button's margin, so attributes must be read
+                            // before children.
+                            Element i = new ImageElement(logReader.getElementLogReader(), AttrMargin);
+                            // Types other than "On" and "Off" are silently dropped.
+                            switch (((ImageElement)i).AttrType.Value)
+                            { 
+                                case "On": {
+                                    if (ElemImageOn == null) ElemImageOn = (ImageElement)i; else logReader.addLogButtonImageRepeate("On");
+                                    break;
+                                }
+                                case "Off":
+                                {
+                                    if (ElemImageOff == null) ElemImageOff = (ImageElement)i; else logReader.addLogButtonImageRepeate("Off");
+                                    break;
+                                }
+                            }
+                            break;
+                        }
+                    default:
+                        {
+                            // Bare text inside the button acts as a label, competing with a Label
+                            // element for the single slot.
+                            if (logReader.Reader.NodeType == XmlNodeType.Text)
+                            {
+                                Element label = new LabelElement(this, Utils.removeSpecialChars(logReader.Reader.Value));
+                                if (ElemLabel == null) ElemLabel = (LabelElement)label; else logReader.addLogElementRepeate(label);
+                            }
+                            else logReader.addLogUnknownElement();
+                            logReader.Reader.Read();
+                            break;
+                        }
+                    #endregion
+                }
+            }
+            if (logReader.Reader.NodeType == XmlNodeType.EndElement && logReader.Reader.Name == ButtonTag)
+                logReader.Reader.Read();
+
+            // Defaults make ToBytes and image handling safe when children are absent.
+            if (ElemImageOff == null) ElemImageOff = new ImageElement();
+            if (ElemImageOn == null) ElemImageOn = new ImageElement();
+            if (ElemButtonType == null) ElemButtonType = new EmptyButtonElement();
+        }
+
+        /// <summary>
+        /// odczytuje zawartość tagu
+        /// </summary>
+        /// <param name="logReader">log</param>
+        private void readAttributes(XmlLogReader logReader)
+        {
+            while (logReader.Reader.MoveToNextAttribute())
+            {
+                switch (logReader.Reader.Name)
+                {
+                    case "Width": { AttrWidth = new WidthAttribute(logReader.getAttributeLogReader()); break; }
+                    case "Height": { AttrHeight = new HeightAttribute(logReader.getAttributeLogReader()); break; }
+                    case "Margin": { AttrMargin = new MarginAttribute(logReader.getAttributeLogReader()); break; }
+                    default: { logReader.addLogUnknownAttribute(); break; }
+                }
+            }
+            List<String> missingAttr = new List<string>();
+            if (AttrMargin == null) { missingAttr.Add("Margin"); AttrMargin = new MarginAttribute(); }
+            // Width and Height are optional and, unlike Margin, are not logged when missing.
+            if (AttrHeight == null) { AttrHeight = new HeightAttribute(); }
+            if (AttrWidth == null) { AttrWidth = new WidthAttribute(); }
+
+            if (missingAttr.Count > 0) logReader.addLogMissingAttribute(missingAttr.ToArray());
+        }
+    }
+}

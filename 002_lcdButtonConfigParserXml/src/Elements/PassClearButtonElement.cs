@@ -1,0 +1,65 @@
+using System.Xml;
+
+
+namespace lcdButtonConfigParser.Xml.Elements
+{
+    /// <summary>
+    /// Element with no allowed attributes or children; anything present is logged as unknown.
+    /// </summary>
+    class PassClearButtonElement : Element
+    {
+        public PassClearButtonElement( XmlLogReader logReader )
+        {
+            buildObject( logReader );
+        }
+
+
+        /// <summary>
+        /// Consumes the element and its children, then its end tag, leaving the reader on the next
+        /// sibling.
+        /// </summary>
+        private void buildObject( XmlLogReader logReader )
+        {
+            int depth = logReader.Reader.Depth;
+            readAttributes( logReader );
+
+            logReader.Reader.Read();
+            while ( logReader.Reader.Depth > depth )
+            {
+                string name = logReader.Reader.Name;
+
+                switch ( name )
+                {
+                    default:
+                        logReader.addLogUnknownElement();
+                        logReader.Reader.Read();
+                        break;
+                }
+            }
+
+            if ( logReader.Reader.NodeType == XmlNodeType.EndElement &&
+                 logReader.Reader.Name == PassClearButtonTag )
+                logReader.Reader.Read();
+        }
+
+
+        public override string ToString()
+        {
+            return PassClearButtonTag;
+        }
+
+
+        private void readAttributes( XmlLogReader logReader )
+        {
+            while ( logReader.Reader.MoveToNextAttribute() )
+            {
+                switch ( logReader.Reader.Name )
+                {
+                    default:
+                        logReader.addLogUnknownAttribute();
+                        break;
+                }
+            }
+        }
+    }
+}
