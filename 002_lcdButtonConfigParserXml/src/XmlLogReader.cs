@@ -198,7 +198,7 @@ namespace lcdButtonConfigParser.Xml
             logList.Add(String.Format(": Za dużo grafik w projekcie", LogPath));
         }
 
-        public void addLogMissingAttribute(string[] missAtts)
+        public void addLogMissingAttribute(params string[] missAtts)
         {
             if (missAtts.Length > 0)
             {

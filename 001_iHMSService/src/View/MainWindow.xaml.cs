@@ -421,11 +421,11 @@ namespace iHMSService.View
                 reader.Read(anzahl, 0, 1);
                 Int32 count = anzahl[0];
 
-                // Before any screen is sent, the panel gets a window of all zeros, a clear, image
-                // buffer 0 and a wait. This runs even when the file lists no screens.
-                jobUnitList.Add(new JobUnit(EJobUnit.SetVideoWindow, new Byte[4] { 0,0,0,0 }));
+                // Before any screen is sent, the panel gets a palette of all zeros, a clear, the
+                // blank screen saved as image 0 and a wait. This runs even when the file lists no screens.
+                jobUnitList.Add(new JobUnit(EJobUnit.SetColorPalette, new Byte[4] { 0,0,0,0 }));
                 jobUnitList.Add(new JobUnit(EJobUnit.ClearScreen, null));
-                jobUnitList.Add(new JobUnit(EJobUnit.SetImageBuffer, new Byte[1] { 0 }));
+                jobUnitList.Add(new JobUnit(EJobUnit.SaveImage, new Byte[1] { 0 }));
                 jobUnitList.Add(new JobUnit(EJobUnit.Wait, new Byte[2] { 0xe8, 0x03 }));
                 // The screen count is one byte, so at most 255 screens are read. Each
                 // ScreenPack.readScreen call consumes its screen from the same reader, so screens
@@ -435,7 +435,7 @@ namespace iHMSService.View
                     ScreenPack screenPack = ScreenPack.readScreen(reader);
                     // Ustaw obszar zapisywany
 
-                    jobUnitList.Add(new JobUnit(EJobUnit.SetVideoWindow, new Byte[4] { 
+                    jobUnitList.Add(new JobUnit(EJobUnit.SetColorPalette, new Byte[4] { 
                         0,0,
                         (byte)(screenPack.Background >> 8), 
                         (byte)screenPack.Background }));

@@ -171,7 +171,7 @@ namespace lcdButtonConfigParser.Xml.Bitmaps
                 try
                 {
                     // Two-digit index, for example bitmap 3 becomes screen03.bmp.
-                    String outputFilepath = String.Format(screenBitmapsDirectory + "\\screen{0:d2}.bmp", bitmapIndex);
+                    String outputFilepath = Path.Combine(screenBitmapsDirectory, String.Format("screen{0:d2}.bmp", bitmapIndex));
                     bitmapForConvert.Save(outputFilepath, ImageFormat.Bmp);
                 }
                 catch { }

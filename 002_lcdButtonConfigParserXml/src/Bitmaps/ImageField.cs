@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 
 namespace lcdButtonConfigParser.Xml.Bitmaps
 {
@@ -21,7 +22,7 @@ namespace lcdButtonConfigParser.Xml.Bitmaps
 
             // The file is read here; a missing or unreadable file throws from the Bitmap
             // constructor.
-            this.Image = new Bitmap(basePath + "\\" + relativeFilePath);
+            this.Image = new Bitmap(Path.Combine(basePath, relativeFilePath));
             this.Dx = Image.Width;
             this.Dy = Image.Height;
             this.Area = this.Dx * this.Dy;
@@ -34,7 +35,7 @@ namespace lcdButtonConfigParser.Xml.Bitmaps
             this.X = x;
             this.Y = y;
 
-            this.Image = new Bitmap(basePath + "\\" + relativeFilePath);
+            this.Image = new Bitmap(Path.Combine(basePath, relativeFilePath));
             this.Dx = Image.Width;
             this.Dy = Image.Height;
             this.Area = this.Dx * this.Dy;

@@ -53,7 +53,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                 case IndepAutoOffButtonTag:
                         // 16-bit values are written low byte first: an AutoOff of 300 gives 0x2C,
                         // 0x01.
-                        list.Add(0xB6);  list.Add(((IndepButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((IndepButtonElement)ElemButtonType).AttrMbBit.Value);  list.Add((Byte)((IndepAutoOffButtonElement)ElemButtonType).AttrAutoOff.Value);  list.Add((Byte)(((IndepAutoOffButtonElement)ElemButtonType).AttrAutoOff.Value >> 8)); list.AddRange(new Byte[5]);
+                        list.Add(0xB6);  list.Add(((IndepAutoOffButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((IndepAutoOffButtonElement)ElemButtonType).AttrMbBit.Value);  list.Add((Byte)((IndepAutoOffButtonElement)ElemButtonType).AttrAutoOff.Value);  list.Add((Byte)(((IndepAutoOffButtonElement)ElemButtonType).AttrAutoOff.Value >> 8)); list.AddRange(new Byte[5]);
                         break;
                 case ValueButtonTag:
                         // Value is signed; -1 is written as 0xFF, 0xFF.

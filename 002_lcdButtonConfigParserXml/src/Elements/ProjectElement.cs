@@ -393,7 +393,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                         {
                             // A relative GraphicsRoot is resolved against the configuration file's
                             // directory.
-                            AttrGraphics = Path.GetDirectoryName( XmlLogReader.FilePath ) + "\\" + logReader.Reader.Value;
+                            AttrGraphics = Path.Combine( Path.GetDirectoryName( XmlLogReader.FilePath ), logReader.Reader.Value );
                         }
                         break;
 

@@ -74,6 +74,8 @@ namespace lcdButtonConfigParser.Xml.Elements
                     int maxlen = 0;
                     foreach (LanguageElement lang in dict.LangsList)
                     {
+                        if (ElemLabels[i].AttrDictKey == null)
+                            continue;
                         string content = (string)lang.ElemTextLang[ElemLabels[i].AttrDictKey];
                         if ((content != null) && (content.Length > maxlen))
                             maxlen = content.Length;
