@@ -39,7 +39,7 @@ namespace iHMSService.Tests
                 "bg.bmp", 240, 40, Color.Red, "logo.bmp", 20, 20, Color.Blue,
                 "on.bmp", 30, 20, Color.Lime, "off.bmp", 30, 20, Color.Gray,
                 "s0.bmp", 10, 10, Color.Black, "s1.bmp", 10, 12, Color.Yellow);
-            parser = new ServiceParser(Path.Combine(dir, "out.icf"), Path.Combine(dir, "out.igf"), Path.Combine(dir, "project.xml"), null, 240, 320);
+            parser = new ServiceParser(Path.Combine(dir, "out.icf"), Path.Combine(dir, "out.igf"), Path.Combine(dir, "project.xml"), null, 240, 320, Path.Combine(dir, "preview"));
             return dir;
         }
 
@@ -108,6 +108,7 @@ namespace iHMSService.Tests
                 lowFirst[i + 1] = pixels[i];
             }
             Assert.Equal(PanelFiles.Crc16Modbus(lowFirst), screen.ScreenCrc);
+            Assert.True(File.Exists(Path.Combine(dir, "preview", "screen01.bmp")));
         }
 
         [Fact]

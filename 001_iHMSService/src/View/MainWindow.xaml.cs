@@ -422,7 +422,8 @@ namespace iHMSService.View
                 Int32 count = anzahl[0];
 
                 // Before any screen is sent, the panel gets a palette of all zeros, a clear, the
-                // blank screen saved as image 0 and a wait. This runs even when the file lists no screens.
+                // blank screen saved as image 0 and a wait. This runs even when the file lists no
+                // screens.
                 jobUnitList.Add(new JobUnit(EJobUnit.SetColorPalette, new Byte[4] { 0,0,0,0 }));
                 jobUnitList.Add(new JobUnit(EJobUnit.ClearScreen, null));
                 jobUnitList.Add(new JobUnit(EJobUnit.SaveImage, new Byte[1] { 0 }));
