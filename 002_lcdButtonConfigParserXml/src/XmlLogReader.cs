@@ -190,7 +190,7 @@ namespace lcdButtonConfigParser.Xml
 
         public void addLogSceneTooMuchWeight()
         {
-            logList.Add(String.Format(": Za dużo elementów na scenie", LogPath));
+            logList.Add(String.Format(": {0} Za dużo elementów na scenie", LogPath));
         }
 
         public void addLogTooMuchBitmaps()

@@ -133,9 +133,10 @@ namespace lcdButtonConfigParser.Xml
                 List<SaveMessage>[] messArr = project.ToBytesPages(this.isSystemScene, bitmapAssembl.ImageFieldsDict);
 
                 // zapis do ICF
+                BinaryWriter bw = null;
                 try
                 {
-                    BinaryWriter bw = new BinaryWriter(new FileStream(outputConfigIcfFilename, FileMode.Create));
+                    bw = new BinaryWriter(new FileStream(outputConfigIcfFilename, FileMode.Create));
 
                     int full = 0;
                     foreach (List<SaveMessage> mess in messArr)
@@ -165,11 +166,11 @@ namespace lcdButtonConfigParser.Xml
                             // Each page record is: a byte index, a 4-byte message count, then
                             // length-prefixed messages.
                             bw.Write((byte)i);
-                            bw.Write((uint)messArr[i].Count);
+                            bw.Write((uint)messArr[i].Count(m => m.Data.Length <= 255));
                             foreach (SaveMessage mess in messArr[i])
                             {
-                                // A message longer than 255 bytes is skipped, yet it is still
-                                // included in the count written above.
+                                // A message longer than 255 bytes is skipped and left out of the
+                                // count written above.
                                 if (mess.Data.Length <= 255)
                                 {
                                     bw.Write((byte)mess.Data.Length);
@@ -183,6 +184,10 @@ namespace lcdButtonConfigParser.Xml
                 }
                 catch
                 {
+                    // The file is released even after a failed write; a null writer or a failing
+                    // Close is absorbed by the empty catch.
+                    try { bw.Close(); }
+                    catch { }
                     logString = String.Format("Błąd podczas zapisu pliku \"{0}\"", outputConfigIcfFilename);
                 }
 

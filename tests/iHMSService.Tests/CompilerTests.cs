@@ -155,6 +155,55 @@ namespace iHMSService.Tests
             Parser next = new Parser(icf, igf, input, earlier, 240, 320);
             Assert.Null(next.ParseErrorMessage);
             Assert.Equal(new byte[] { 1, 2 }, PanelFiles.ReadIgf(igf).Select(s => s.ScreenId));
+
+            // a bitmap whose size changed is packed again, and the file written can be merged again
+            PanelFiles.AddBitmap(dir, "a.bmp", 100, 100, Color.Lime);
+            Assert.Null(new Parser(icf, igf, input, earlier, 240, 320).ParseErrorMessage);
+            Assert.Equal(new byte[] { 1, 2, 3 }, PanelFiles.ReadIgf(igf).Select(s => s.ScreenId));
+            File.Copy(igf, earlier, true);
+            Assert.Null(new Parser(icf, igf, input, earlier, 240, 320).ParseErrorMessage);
+        }
+
+        [Fact]
+        public void PrefixedValuesAreReadAndBarGraphicsRecordsKeepTheirSlots()
+        {
+            string dir = PanelFiles.NewProject(@"<Project GraphicsRoot=""gfx"">
+  <NumberGraphicsSet>
+    <NumberGraphics Name=""n"" Digit0=""d.bmp"" Digit1=""d.bmp"" Digit2=""d.bmp"" Digit3=""d.bmp"" Digit4=""d.bmp"" Digit5=""d.bmp""
+                    Digit6=""d.bmp"" Digit7=""d.bmp"" Digit8=""d.bmp"" Digit9=""d.bmp"" Empty=""d.bmp"" />
+  </NumberGraphicsSet>
+  <BarGraphicsSet><BarGraphics Name=""b"" Value127=""bar.bmp"" /></BarGraphicsSet>
+  <Scene SceneName=""A"">
+    <Image ImageType=""None"" Source=""bar.bmp"" Margin=""1,2"" />
+    <Number Margin=""1,2"" Status=""0b1"" MbRegister=""2"" NumberGraphics=""n"" />
+  </Scene>
+</Project>", "bar.bmp", 10, 10, Color.Blue, "d.bmp", 8, 12, Color.Red);
+            Dictionary<uint, byte> flash = PanelFiles.CompileToFlash(dir);
+
+            // number record: margin, then the binary status 1
+            Assert.Equal(new byte[] { 1, 0, 2, 0, 1 }, PanelFiles.Read(flash, 0x4F, 5));
+            // the last of the 128 ten-byte records ends the bar graphics' 1280 bytes
+            byte[] last = PanelFiles.Read(flash, 0x800000 + 1270, 10);
+            Assert.Equal(1, last[0]);
+            Assert.Equal(PanelFiles.Crc8(PanelFiles.Slice(last, 0, 9)), last[9]);
+            Assert.False(flash.ContainsKey(0x800000 + 1280));
+        }
+
+        [Fact]
+        public void UnprefixedHexAndButtonImageTypesOutsideAButtonAreIncorrectValues()
+        {
+            string dir = PanelFiles.NewProject(@"<Project GraphicsRoot=""gfx"">
+  <Scene SceneName=""A"">
+    <Label Margin=""1,2"" FontColor=""ffff"">x</Label>
+    <Image ImageType=""On"" Source=""a.bmp"" Margin=""1,2"" />
+  </Scene>
+</Project>", "a.bmp", 10, 10, Color.Blue);
+            ServiceParser parser = new ServiceParser(Path.Combine(dir, "out.icf"), Path.Combine(dir, "out.igf"), Path.Combine(dir, "project.xml"), 240, 320);
+
+            string[] lines = parser.ParseErrorMessage.Split(new[] { "\r\n" }, System.StringSplitOptions.None);
+            Assert.Equal("\nIlość błędów: 2", lines[1]);
+            Assert.EndsWith("Niepoprawna wartość atrybutu: \"ffff\"", lines[2]);
+            Assert.EndsWith("Niepoprawna wartość atrybutu: \"On\"", lines[3]);
         }
 
         [Fact]
@@ -175,12 +224,7 @@ namespace iHMSService.Tests
     <Label Text=""long"" Margin=""7,8"" />
   </Scene>
 </Project>");
-            string icf = Path.Combine(dir, "out.icf");
-            ServiceParser parser = new ServiceParser(icf, Path.Combine(dir, "out.igf"), Path.Combine(dir, "project.xml"), 240, 320);
-            Assert.Null(parser.ParseErrorMessage);
-            byte[] header;
-            List<int> pages;
-            Dictionary<uint, byte> flash = PanelFiles.Flash(PanelFiles.ReadIcf(icf, out header, out pages));
+            Dictionary<uint, byte> flash = PanelFiles.CompileToFlash(dir);
 
             // lengths of the labels' dictionary texts, the longest language, at most 50
             Assert.Equal(new byte[] { 3, 0, 50, 0 }, PanelFiles.Read(flash, 15, 4));

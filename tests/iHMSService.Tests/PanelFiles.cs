@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
+using lcdButtonConfigParser;
 using lcdButtonConfigParser.Xml;
 using Xunit;
 
@@ -59,6 +60,19 @@ namespace iHMSService.Tests
                 Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);
             }
             return records;
+        }
+
+        /// <summary>
+        /// Compiles the project in dir as the compile job does and returns the flash its ICF writes.
+        /// </summary>
+        public static Dictionary<uint, byte> CompileToFlash(string dir)
+        {
+            string icf = Path.Combine(dir, "out.icf");
+            ServiceParser parser = new ServiceParser(icf, Path.Combine(dir, "out.igf"), Path.Combine(dir, "project.xml"), 240, 320);
+            Assert.Null(parser.ParseErrorMessage);
+            byte[] header;
+            List<int> pages;
+            return Flash(ReadIcf(icf, out header, out pages));
         }
 
         /// <summary>

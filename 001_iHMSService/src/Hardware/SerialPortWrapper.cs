@@ -54,30 +54,35 @@ namespace iHMSService.Hardware
 
                     port.PortName = value;
 
-                    if (isOpened)
-                        port.Open();
-
-                    // Saved on each change so the next start picks the same port.
+                    // Saved on each change so the next start picks the same port, even when it
+                    // cannot be reopened below.
                     Settings.Default.comNameSetting = value;
                     Settings.Default.Save();
 
                     OnPropertyChanged("PortName");
+
+                    if (isOpened)
+                        port.Open();
                 }
-                catch (ArgumentNullException)
+                catch (ArgumentNullException ex)
                 {
-                    throw new NotImplementedException();
+                    throw new PrintErrorException(ex.Message);
                 }
-                catch (ArgumentException)
+                catch (ArgumentException ex)
                 {
-                    throw new NotImplementedException();
+                    throw new PrintErrorException(ex.Message);
                 }
-                catch (InvalidOperationException)
+                catch (InvalidOperationException ex)
                 {
-                    throw new NotImplementedException();
+                    throw new PrintErrorException(ex.Message);
                 }
-                catch (System.IO.IOException)
+                catch (System.IO.IOException ex)
                 {
-                    throw new NotImplementedException();
+                    throw new PrintErrorException(ex.Message);
+                }
+                catch (UnauthorizedAccessException ex)
+                {
+                    throw new PrintErrorException(ex.Message);
                 }
             }
         }
@@ -238,10 +243,15 @@ namespace iHMSService.Hardware
                     if (recv_data != null)
                     {
                         port.Read(recv_data, 0, recv_data.Length);
-                        // Listeners run on the thread pool so slow handlers do not hold up the
-                        // serial event thread; chunk order between queued items is not guaranteed.
-                        ThreadPool.QueueUserWorkItem(o => { OnPortDataReceived(recv_data); });
+                        // Listeners run on this thread before the next chunk is read, so chunks
+                        // reach them in the order they arrived.
+                        OnPortDataReceived(recv_data);
                     }
+                }
+                catch (InvalidOperationException) when (!port.IsOpen)
+                {
+                    // The port was closed after the open check; the chunk is dropped, as a
+                    // rethrow on this thread would end the process.
                 }
                 catch (Exception ex)
                 {

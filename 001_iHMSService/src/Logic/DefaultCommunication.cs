@@ -328,12 +328,12 @@ namespace iHMSService.Logic
                     {
                         time = time * 256 + bytes[i];
                     }
-                    // The timer is one-shot. The wait job is dequeued right after arming, so the
-                    // job after it is at the head when the timer fires.
-                    _waitTimer = new Timer(tCallback, null, time, Timeout.Infinite);
-
                     //stop wait job
                     JobQueue.Dequeue();
+
+                    // The timer is one-shot. The wait job is dequeued before arming, so the job
+                    // after it is at the head even when the timer fires at once.
+                    _waitTimer = new Timer(tCallback, null, time, Timeout.Infinite);
                 }
                 else
                 {

@@ -146,6 +146,12 @@ namespace iHMSService.View
 
         private void configBuild_button_Click(object sender, RoutedEventArgs e)
         {
+            // A worker still compiling cannot start again; its output names stay as they are.
+            if (m_oBackgroundWorker != null && m_oBackgroundWorker.IsBusy)
+            {
+                AppendLog("Trwa kompilacja...");
+                return;
+            }
             saveConfigFile = "";
             saveGraphicFile = "";
             Nullable<bool> result;
@@ -237,7 +243,12 @@ namespace iHMSService.View
 
         private void m_oBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Result == null)
+            // An exception thrown in DoWork leaves no Result to read.
+            if (e.Error != null)
+            {
+                AppendLog("Nieznany błąd:\n" + e.Error.Message);
+            }
+            else if (e.Result == null)
             {
                 String completeMessage = "Kompilacja ukończona pomyślnie.";
                 // xmlParser is the instance set by DoWork. It is read only after a null result,
@@ -292,9 +303,10 @@ namespace iHMSService.View
             configSend_button.IsEnabled = false;
             List<JobUnit> jobUnitList = new List<JobUnit>();
             String errorMsg = null;
+            BinaryReader reader = null;
             try
             {
-                BinaryReader reader = new BinaryReader(File.OpenRead(sendConfigFile_textBox.Text));
+                reader = new BinaryReader(File.OpenRead(sendConfigFile_textBox.Text));
                 byte[] header = new byte[4];
                 byte[] anzahl = new byte[1];
                 reader.Read(header, 0, 4);
@@ -374,6 +386,11 @@ namespace iHMSService.View
             {
                 errorMsg = "Nieznany błąd:\n" + err.Message;
             }
+            finally
+            {
+                if (reader != null)
+                    reader.Close();
+            }
 
             // Only a failure while reading the file or starting the transfer lands here.
             // Communication errors are reported later by CommunicationFinished.
@@ -409,9 +426,10 @@ namespace iHMSService.View
             graphicSend_button.IsEnabled = false;
             List<JobUnit> jobUnitList = new List<JobUnit>();
             String errorMsg = null;
+            BinaryReader reader = null;
             try
             {
-                BinaryReader reader = new BinaryReader(File.OpenRead(this.openSendGraphFile_textBox.Text));
+                reader = new BinaryReader(File.OpenRead(this.openSendGraphFile_textBox.Text));
                 byte[] graphicFileId = new byte[4];
                 byte[] version = new byte[4];
                 byte[] anzahl = new byte[1];
@@ -497,6 +515,11 @@ namespace iHMSService.View
             {
                 errorMsg = "Nieznany błąd:\n" + err.Message;
             }
+            finally
+            {
+                if (reader != null)
+                    reader.Close();
+            }
 
             if (errorMsg != null)
             {
@@ -529,9 +552,10 @@ namespace iHMSService.View
         {
             fontSend_button.IsEnabled = false;
             String errorMsg = null;
+            BinaryReader reader = null;
             try
             {
-                BinaryReader reader = new BinaryReader(File.OpenRead(openIffFile_textBox.Text));
+                reader = new BinaryReader(File.OpenRead(openIffFile_textBox.Text));
                 byte[] header = new byte[4];
                 byte[] count = new byte[1];
                 byte[] id = new byte[1];
@@ -612,6 +636,11 @@ namespace iHMSService.View
             catch (Exception ex)
             {
                 errorMsg = "Nieznany błąd:\n" + ex.Message;
+            }
+            finally
+            {
+                if (reader != null)
+                    reader.Close();
             }
 
             if (errorMsg != null)

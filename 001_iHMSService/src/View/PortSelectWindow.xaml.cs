@@ -40,9 +40,12 @@ namespace iHMSService.View
             Visibility = System.Windows.Visibility.Visible;
             
             _communication = communication;
+            _result = null;
 
-            // Handlers are added on every call and never removed, so each Show adds one more
-            // subscription to the same communication object.
+            // Handlers from an earlier call are removed first, so the same communication object
+            // keeps one subscription however often the selector is shown.
+            _communication.DeviceFound -= new EventHandler<DeviceFoundEventArgs>(_communication_DeviceFound);
+            _communication.NoCommunication -= new EventHandler(_communication_NoCommunication);
             _communication.DeviceFound += new EventHandler<DeviceFoundEventArgs>(_communication_DeviceFound);
             _communication.NoCommunication += new EventHandler(_communication_NoCommunication);
             

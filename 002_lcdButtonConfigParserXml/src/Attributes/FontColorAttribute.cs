@@ -26,8 +26,8 @@ namespace lcdButtonConfigParser.Xml.Attributes
             {
                 try
                 {
-                    // This has no check for a "0x" prefix; text without one loses its first two
-                    // characters before the hex parse.
+                    // Hex needs the "0x" prefix; text without one is logged as incorrect.
+                    if (lower.IndexOf("0x") < 0) throw new FormatException();
                     value = Convert.ToUInt16(lower.Substring(lower.IndexOf("0x") + 2), 16);
                 }
                 catch (Exception exHex)

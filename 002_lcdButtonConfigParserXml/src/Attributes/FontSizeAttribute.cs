@@ -25,7 +25,7 @@ namespace lcdButtonConfigParser.Xml.Attributes
             {
                 try
                 {
-                    data.Substring(data.IndexOf("0x") + 2);
+                    if (data.IndexOf("0x") < 0) throw new FormatException();
                     number = Convert.ToUInt16(data.Substring(data.IndexOf("0x") + 2), 16);
                 }
                 catch

@@ -24,9 +24,8 @@ namespace lcdButtonConfigParser.Xml.Attributes
             {
                 try // hex
                 {
-                    // When "0x" is absent, IndexOf gives -1 and +2 gives 1, so the first character
-                    // is dropped before parsing.
-                    str.Substring((str.IndexOf("0x") + 2));
+                    // Text without "0x" is not hex and is logged as incorrect.
+                    if (str.IndexOf("0x") < 0) throw new FormatException();
                     val = Convert.ToUInt16(str.Substring((str.IndexOf("0x") + 2)), 16);
                 }
                 catch

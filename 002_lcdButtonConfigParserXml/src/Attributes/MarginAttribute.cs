@@ -36,9 +36,8 @@ namespace lcdButtonConfigParser.Xml.Attributes
                 parts[0] = parts[0].Trim();
                 parts[1] = parts[1].Trim();
 
-                // Decimal is tried first; on failure the text after "0x" is read as hex. If "0x"
-                // is absent, IndexOf gives -1 and +2 skips the first character, so "1A" is read as
-                // "A".
+                // Decimal is tried first; on failure the text after "0x" is read as hex. A part
+                // with no "0x", such as "1A", is logged as incorrect.
                 try
                 {
                     values[0] = Convert.ToUInt16(parts[0].Trim(), 10);
@@ -48,6 +47,7 @@ namespace lcdButtonConfigParser.Xml.Attributes
                     // w przypadku gdy wpisali ręcznie hexa
                     try
                     {
+                        if (parts[0].IndexOf("0x") < 0) throw new FormatException();
                         values[0] = Convert.ToUInt16(parts[0].Substring(parts[0].IndexOf("0x") + 2), 16);
                     }
                     catch
@@ -67,6 +67,7 @@ namespace lcdButtonConfigParser.Xml.Attributes
                     // w przypadku gdy wpisali ręcznie hexa
                     try
                     {
+                        if (parts[1].IndexOf("0x") < 0) throw new FormatException();
                         values[1] = Convert.ToUInt16(parts[1].Substring(parts[1].IndexOf("0x") + 2), 16);
                     }
                     catch

@@ -23,9 +23,8 @@ namespace lcdButtonConfigParser.Xml.Attributes
             {
                 try
                 {
-                    data.Substring(data.IndexOf("0x") + 2);
-                    // With no "0x", IndexOf gives -1 and the whole string is read as hex, so "f"
-                    // is accepted as 15.
+                    // Text with no "0x", such as "f" or "1f", is logged as incorrect.
+                    if (data.IndexOf("0x") < 0) throw new FormatException();
                     number = Convert.ToByte(data.Substring(data.IndexOf("0x") + 2), 16);
                 }
                 catch

@@ -27,9 +27,8 @@ namespace lcdButtonConfigParser.Xml.Attributes
             {
                 try
                 {
-                    lower.Substring(lower.IndexOf("0x") + 2);
-                    // With no "0x" present, IndexOf gives -1 and +2 drops the first two characters
-                    // before the hex parse.
+                    // Text with no "0x" is not hex and is logged as incorrect.
+                    if (lower.IndexOf("0x") < 0) throw new FormatException();
                     value = Convert.ToByte(lower.Substring(lower.IndexOf("0x") + 2), 16);
                 }
                 catch (Exception exHex)

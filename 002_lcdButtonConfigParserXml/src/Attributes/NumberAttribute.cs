@@ -33,9 +33,9 @@ namespace lcdButtonConfigParser.Xml.Attributes
             {
                 try
                 {
-                    value.Substring(value.IndexOf("0x") + 2);
-                    // Anything before "0x" is ignored; with no "0x" IndexOf gives -1, so the whole
-                    // string is parsed as hex, and "ff" becomes 255.
+                    // Anything before "0x" is ignored; text with no "0x", such as "ff", is logged as
+                    // incorrect.
+                    if (value.IndexOf("0x") < 0) throw new FormatException();
                     temp = Convert.ToUInt16(value.Substring(value.IndexOf("0x") + 2), 16);
                 }
                 catch { logReader.addLogIncorrectAttributeValue(); return; }

@@ -28,8 +28,9 @@ namespace lcdButtonConfigParser.Xml.Attributes
             {
                 try
                 {
-                    // Hex fallback reads text after "0x"; without it IndexOf gives -1 and the
-                    // whole string is parsed as hex, so "7f" yields 127.
+                    // Hex fallback reads text after "0x"; text without it, such as "7f", is logged
+                    // as incorrect.
+                    if (val.IndexOf("0x") < 0) throw new FormatException();
                     number = Convert.ToInt16(val.Substring(val.IndexOf("0x") + 2), 16);
                 }
                 catch

@@ -28,14 +28,14 @@ namespace lcdButtonConfigParser.Xml.Attributes
             {
                 try
                 {
-                    lower.Substring(lower.IndexOf("0x") + 2);
+                    if (lower.IndexOf("0x") < 0) throw new FormatException();
                     value = Convert.ToByte(lower.Substring(lower.IndexOf("0x") + 2), 16);
                 }
                 catch (Exception exHex)
                 {
                     try
                     {
-                        lower.Substring(lower.IndexOf("0b") + 2);
+                        if (lower.IndexOf("0b") < 0) throw new FormatException();
                         // Base 2 accepts only 0 and 1, and at most eight digits for a byte, such
                         // as "0b00000101" giving 5.
                         value = Convert.ToByte(lower.Substring(lower.IndexOf("0b") + 2), 2);

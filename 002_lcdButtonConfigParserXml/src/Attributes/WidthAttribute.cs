@@ -28,9 +28,8 @@ namespace lcdButtonConfigParser.Xml.Attributes
             {
                 try
                 {
-                    lower.Substring(lower.IndexOf("0x") + 2);
-                    // When the text has no "0x", IndexOf gives -1 and +2 skips the first two
-                    // characters instead.
+                    // Text without "0x" is not hex and is logged as incorrect.
+                    if (lower.IndexOf("0x") < 0) throw new FormatException();
                     value = Convert.ToUInt16(lower.Substring(lower.IndexOf("0x") + 2), 16);
                 }
                 catch (Exception exHex)

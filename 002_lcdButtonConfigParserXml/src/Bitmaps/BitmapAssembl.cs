@@ -32,7 +32,7 @@ namespace lcdButtonConfigParser.Xml.Bitmaps
             // in after the data is known.
             List<byte> headerStartBytes = new List<byte>(new byte[] { 0, 0, 0, 0, 0 });
             byte bitmapCount = 0;
-            byte firstId = 1;
+            int firstId = 1;
 
             // Service scenes take ids from 201 up to 255; other scenes take ids from 1 up to 200.
             if (serviceSceneFlag)
@@ -85,9 +85,9 @@ namespace lcdButtonConfigParser.Xml.Bitmaps
                 {
                     byte bitmapIndex = reader.ReadByte();
                     // New bitmaps get ids above every id already in the file, for example an
-                    // existing 7 makes the next id 8.
+                    // existing 7 makes the next id 8, and an existing 255 leaves no id.
                     if (bitmapIndex >= firstId)
-                        firstId = (byte)(bitmapIndex + 1);
+                        firstId = bitmapIndex + 1;
                     ushort x = reader.ReadUInt16();
                     ushort y = reader.ReadUInt16();
                     ushort dx = reader.ReadUInt16();
@@ -126,7 +126,9 @@ namespace lcdButtonConfigParser.Xml.Bitmaps
                 if (isExist == false)
                 {
                     fillList.Add(tmpField);
-                    ImageFieldsDict.Add(filename, tmpField);
+                    // A file whose size changed since the old IGF replaces its old entry.
+                    tmpImageList.RemoveAll(old => old.RelativeFilePath.Equals(filename));
+                    ImageFieldsDict[filename] = tmpField;
                 }
             }
             // The new fields are sorted before packing, so the order fields are tried depends on
@@ -197,8 +199,8 @@ namespace lcdButtonConfigParser.Xml.Bitmaps
                 tmpIGF.Write(field.bitmapIndex);
                 tmpIGF.Write((ushort)field.X);
                 tmpIGF.Write((ushort)field.Y);
-                // The index stores the right and bottom edges, not the width and height that the
-                // old-file read takes them to be.
+                // The index stores the right and bottom edges, which the old-file read passes back
+                // as the second corner.
                 tmpIGF.Write((ushort)(field.X + field.Dx));
                 tmpIGF.Write((ushort)(field.Y + field.Dy));
                 byte[] filenameBytes = utf8encoding.GetBytes(field.RelativeFilePath);
@@ -208,6 +210,7 @@ namespace lcdButtonConfigParser.Xml.Bitmaps
             tmpIGF.Close();
 
             byte[] tmpData = File.ReadAllBytes(tmpIgfData);
+            File.Delete(tmpIgfData);
             // The size includes the 4-byte entry count written at the start of the data.
             igfWriter.Write((uint)(tmpData.Length + 4/*uint zawierający ilość plików*/));
             igfWriter.Write(tmpData);

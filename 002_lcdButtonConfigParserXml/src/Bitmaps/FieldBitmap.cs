@@ -176,6 +176,7 @@ namespace lcdButtonConfigParser.Xml.Bitmaps
                 }
                 catch { }
             }
+            bitmapForConvert.Dispose();
         }
         /// <summary>
         /// Scans columns from right to left and each column from top to bottom, the pixel order the

@@ -62,9 +62,8 @@ namespace lcdButtonConfigParser.Xml.Elements {
             }
             if (buffer.Count > 0)
             {
-                // Unlike the runs written inside the loop, the last run gets one more CRC over the
-                // whole buffer.
-                retList.AddRange(SaveMessage.getObjects(startBuffer, Utils.appendCrc(buffer.ToArray())));
+                // The last run is written like the runs inside the loop.
+                retList.AddRange(SaveMessage.getObjects(startBuffer, buffer.ToArray()));
             }
             return retList;
         }

@@ -50,7 +50,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                             }
                             else
                             {
-                                logReader.addLogTooManyElements(ProjectTag, BarGraphicsTag, 1000);
+                                logReader.addLogTooManyElements(BarGraphicsSetTag, BarGraphicsTag, 1000);
                             }
                         }
                         break;

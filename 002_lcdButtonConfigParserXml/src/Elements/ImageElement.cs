@@ -19,7 +19,7 @@ namespace lcdButtonConfigParser.Xml.Elements
 
         public ImageElement( XmlLogReader logReader )
         {
-            buildObject( logReader );
+            buildObject( logReader, false );
         }
         /// <summary>
         /// The button's margin is a fallback; a Margin attribute on the image replaces it.
@@ -29,7 +29,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             if(buttonMargin!=null)
                 AttrMargin = new Attributes.MarginAttribute( buttonMargin.Value );
 
-            buildObject( logReader );
+            buildObject( logReader, true );
         }
         public ImageElement()
         {
@@ -45,11 +45,10 @@ namespace lcdButtonConfigParser.Xml.Elements
         }
 
 
-        private void buildObject( XmlLogReader logReader )
+        private void buildObject( XmlLogReader logReader, bool inButton )
         {
             int depth = logReader.Reader.Depth;
-            // Always reads with inButton true, so On and Off are accepted for this element.
-            readAttributes( logReader, true );
+            readAttributes( logReader, inButton );
 
             logReader.Reader.Read();
             while ( logReader.Reader.Depth > depth )

@@ -57,7 +57,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                         else
                         {
                             /* MAX OF 128 NUMBER GRAPHICS */
-                            logReader.addLogTooManyElements(ProjectTag, NumberGraphicsTag, 128);
+                            logReader.addLogTooManyElements(NumberGraphicsSetTag, NumberGraphicsTag, 128);
                         }
                         break;
                     default: /* UNKNOWN ELEMENT FOUND */

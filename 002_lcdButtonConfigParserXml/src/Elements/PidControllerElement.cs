@@ -224,9 +224,15 @@ namespace lcdButtonConfigParser.Xml.Elements {
             if (!AttrAlwaysOn.Value)
             {
                 if (AttrActivatorRegister == null)
+                {
                     missedAttrs.Add("ActivatorRegister");
+                    AttrActivatorRegister = new MbRegisterAttribute();
+                }
                 if (AttrActivatorBitNumber == null)
+                {
                     missedAttrs.Add("ActivatorBitNumber");
+                    AttrActivatorBitNumber = new MbBitAttribute();
+                }
                 if (AttrActivatorBitValue == null) 
                     AttrActivatorBitValue = new BoolAttribute(true);
             }

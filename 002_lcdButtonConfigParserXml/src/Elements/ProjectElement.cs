@@ -186,8 +186,8 @@ namespace lcdButtonConfigParser.Xml.Elements
                     {
                         messList.AddRange( SaveMessage.getObjects( addrFlash, flashData.ToArray() ) );
                         flashData.Clear();
-                        addrFlash = (uint)( addrTmp + ( ( gpId + 1 ) * 20 ) );
                     }
+                    addrFlash = (uint)( addrTmp + ( ( gpId + 1 ) * 20 ) );
                 }
                 else
                 {

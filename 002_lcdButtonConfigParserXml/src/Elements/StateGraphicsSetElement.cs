@@ -53,7 +53,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                     if (ElemGraphics.Count < 1024)
                         ElemGraphics.Add(stateGraphics);
                     else
-                        logReader.addLogTooManyElements(ProjectTag, StateGraphicsTag, 1024);
+                        logReader.addLogTooManyElements(StateGraphicsSetTag, StateGraphicsTag, 1024);
                 }
                 else
                 {
