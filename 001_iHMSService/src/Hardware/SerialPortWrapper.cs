@@ -4,7 +4,6 @@ using System.IO.Ports;
 using System.Collections.Generic;
 using System;
 using System.ComponentModel;
-using System.Threading;
 
 namespace iHMSService.Hardware
 {
