@@ -35,10 +35,10 @@ namespace lcdButtonConfigParser.Xml
                 else
                     maxlength = bufferLeft.Count;
                 List<byte> saveFlash = new List<byte>();
-                saveFlash.Add(0x55);
-                saveFlash.Add(0xAA);
-                saveFlash.Add(0x5A);
-                saveFlash.Add(0xA5);
+                saveFlash.Add((byte)EFrameConst.FlashSave0);
+                saveFlash.Add((byte)EFrameConst.FlashSave1);
+                saveFlash.Add((byte)EFrameConst.FlashSave2);
+                saveFlash.Add((byte)EFrameConst.FlashSave3);
                 saveFlash.Add((byte)(startAddress>>24));
                 saveFlash.Add((byte)(startAddress>>16));
                 saveFlash.Add((byte)(startAddress>>8));
@@ -58,13 +58,13 @@ namespace lcdButtonConfigParser.Xml
         private static byte[] packToFrame(ECmd cmd, byte[] data)
         {
             List<byte> retVal = new List<byte>();
-            retVal.Add(0xAA);
+            retVal.Add((byte)EFrameConst.Start);
             retVal.Add((byte)cmd);
             retVal.AddRange(data);
-            retVal.Add(0xCC);
-            retVal.Add(0x33);
-            retVal.Add(0xC3);
-            retVal.Add(0x3C);
+            retVal.Add((byte)EFrameConst.Stop0);
+            retVal.Add((byte)EFrameConst.Stop1);
+            retVal.Add((byte)EFrameConst.Stop2);
+            retVal.Add((byte)EFrameConst.Stop3);
 
             return retVal.ToArray();
         }

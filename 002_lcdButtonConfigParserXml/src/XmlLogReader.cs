@@ -118,7 +118,7 @@ namespace lcdButtonConfigParser.Xml
 
         public void addLogToManyLangs()
         {
-            logList.Add(LogPath + ": Element typu Dictionary może zawierać maksymalnie " + 8 + " elementów typu Language");
+            logList.Add(LogPath + ": Element typu Dictionary może zawierać maksymalnie " + Basic.LANGS_MAX_COUNT + " elementów typu Language");
         }
 
         public void addLogNameRepeate(string elementName, string attributeName, string attributeValue)

@@ -156,7 +156,7 @@ namespace lcdButtonConfigParser.Xml
                     bw.Write((byte)full);
 
                     // metadane stron
-                    int max = 239;
+                    int max = Basic.PAGE_MAX_COUNT;
                     // Only the first 239 page indices are written, even though full can count more
                     // pages.
                     for (int i = 0; i < messArr.Length && i < max; i++)

@@ -35,7 +35,7 @@ namespace lcdButtonConfigParser.Xml.Attributes
                 }
             }
 
-            if (number > 15)
+            if (number > Basic.MAX_MB_BIT)
             {
                 logReader.addLogIncorrectAttributeValue();
                 return;

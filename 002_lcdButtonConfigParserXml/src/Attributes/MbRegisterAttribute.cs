@@ -40,7 +40,7 @@ namespace lcdButtonConfigParser.Xml.Attributes
 
             // A byte can never exceed 255, so this test never triggers; range errors come from the
             // Convert calls instead.
-            if (value > 255)
+            if (value > Basic.MAX_MB_REGISTER)
             {
                 logReader.addLogIncorrectAttributeValue();
                 return;

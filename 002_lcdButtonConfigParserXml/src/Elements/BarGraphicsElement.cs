@@ -58,7 +58,7 @@ namespace lcdButtonConfigParser.Xml.Elements {
                 {
                     buffer.AddRange(imagebytes);
                 }
-                addr += 10;
+                addr += graphBytesLength;
             }
             if (buffer.Count > 0)
             {

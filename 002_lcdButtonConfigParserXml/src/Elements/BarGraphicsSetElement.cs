@@ -44,13 +44,13 @@ namespace lcdButtonConfigParser.Xml.Elements
                             barGraphicsElement = new BarGraphicsElement(logReader.getElementLogReader(ElemGraphics.Count));
                             // Only the first 1000 are kept; further ones are still parsed, so the
                             // reader keeps moving, but they are discarded.
-                            if (ElemGraphics.Count < 1000)
+                            if (ElemGraphics.Count < Basic.ALL_BAR_ARRAY_MAX_SIZE)
                             {
                                 ElemGraphics.Add(barGraphicsElement);
                             }
                             else
                             {
-                                logReader.addLogTooManyElements(BarGraphicsSetTag, BarGraphicsTag, 1000);
+                                logReader.addLogTooManyElements(BarGraphicsSetTag, BarGraphicsTag, Basic.ALL_BAR_ARRAY_MAX_SIZE);
                             }
                         }
                         break;

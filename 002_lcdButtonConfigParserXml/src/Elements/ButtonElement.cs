@@ -45,26 +45,26 @@ namespace lcdButtonConfigParser.Xml.Elements
                 // A missing or unrecognised type is written as an empty button.
                 case EmptyButtonTag:
                 default:
-                        list.Add(0xB4);list.AddRange(new Byte[9]);
+                        list.Add(Basic.BUT_CODE_EMPTY);list.AddRange(new Byte[9]);
                         break;
                 case IndepButtonTag:
-                        list.Add(0xB5);  list.Add(((IndepButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((IndepButtonElement)ElemButtonType).AttrMbBit.Value);  list.AddRange(new Byte[7]);
+                        list.Add(Basic.BUT_CODE_INDEP);  list.Add(((IndepButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((IndepButtonElement)ElemButtonType).AttrMbBit.Value);  list.AddRange(new Byte[7]);
                         break;
                 case IndepAutoOffButtonTag:
                         // 16-bit values are written low byte first: an AutoOff of 300 gives 0x2C,
                         // 0x01.
-                        list.Add(0xB6);  list.Add(((IndepAutoOffButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((IndepAutoOffButtonElement)ElemButtonType).AttrMbBit.Value);  list.Add((Byte)((IndepAutoOffButtonElement)ElemButtonType).AttrAutoOff.Value);  list.Add((Byte)(((IndepAutoOffButtonElement)ElemButtonType).AttrAutoOff.Value >> 8)); list.AddRange(new Byte[5]);
+                        list.Add(Basic.BUT_CODE_INDEP_OFF);  list.Add(((IndepAutoOffButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((IndepAutoOffButtonElement)ElemButtonType).AttrMbBit.Value);  list.Add((Byte)((IndepAutoOffButtonElement)ElemButtonType).AttrAutoOff.Value);  list.Add((Byte)(((IndepAutoOffButtonElement)ElemButtonType).AttrAutoOff.Value >> 8)); list.AddRange(new Byte[5]);
                         break;
                 case ValueButtonTag:
                         // Value is signed; -1 is written as 0xFF, 0xFF.
-                        list.Add(0xB7);  list.Add(((ValueButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add((Byte)((ValueButtonElement)ElemButtonType).AttrValue.Value);  list.Add((Byte)(((ValueButtonElement)ElemButtonType).AttrValue.Value >> 8)); list.AddRange(new Byte[6]);
+                        list.Add(Basic.BUT_CODE_VALUE);  list.Add(((ValueButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add((Byte)((ValueButtonElement)ElemButtonType).AttrValue.Value);  list.Add((Byte)(((ValueButtonElement)ElemButtonType).AttrValue.Value >> 8)); list.AddRange(new Byte[6]);
                         break;
                 case BlindButtonTag:
-                        list.Add(0xB8);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbBit.Value);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbRegisterResp.Value);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbBitResp.Value); list.Add((Byte)((BlindButtonElement)ElemButtonType).AttrAutoOff.Value);  list.Add((Byte)(((BlindButtonElement)ElemButtonType).AttrAutoOff.Value >> 8)); list.AddRange(new Byte[3]);
+                        list.Add(Basic.BUT_CODE_BLIND);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbRegister.Value);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbBit.Value);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbRegisterResp.Value);  list.Add(((BlindButtonElement)ElemButtonType).AttrMbBitResp.Value); list.Add((Byte)((BlindButtonElement)ElemButtonType).AttrAutoOff.Value);  list.Add((Byte)(((BlindButtonElement)ElemButtonType).AttrAutoOff.Value >> 8)); list.AddRange(new Byte[3]);
                         break;
                 case RockerButtonTag:
                         // The rocker uses all 9 content bytes, so no padding follows.
-                        list.Add(0xBA);  list.Add(((RockerButtonElement)ElemButtonType).AttrMbRegister.Value); list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrStep.Value);  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrFastStep.Value);  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrMinimum.Value);  list.Add((Byte)(((RockerButtonElement)ElemButtonType).AttrMinimum.Value >> 8));  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrMaximum.Value);  list.Add((Byte)(((RockerButtonElement)ElemButtonType).AttrMaximum.Value >> 8));  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrStepTime.Value);  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrTimeToFastStep.Value);
+                        list.Add(Basic.BUT_CODE_ROCKER);  list.Add(((RockerButtonElement)ElemButtonType).AttrMbRegister.Value); list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrStep.Value);  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrFastStep.Value);  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrMinimum.Value);  list.Add((Byte)(((RockerButtonElement)ElemButtonType).AttrMinimum.Value >> 8));  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrMaximum.Value);  list.Add((Byte)(((RockerButtonElement)ElemButtonType).AttrMaximum.Value >> 8));  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrStepTime.Value);  list.Add((Byte)((RockerButtonElement)ElemButtonType).AttrTimeToFastStep.Value);
                         break;
                 case SceneButtonTag:
                     {
@@ -73,22 +73,22 @@ namespace lcdButtonConfigParser.Xml.Elements
                         // rather than a scene button.
                         if (localId != null)
                         {
-                            list.Add(0xB0);  list.Add((Byte)(int)localId); list.AddRange(new Byte[8]);
+                            list.Add(Basic.BUT_CODE_SCENE);  list.Add((Byte)(int)localId); list.AddRange(new Byte[8]);
                         }
                         else
                         {
-                            list.Add(0xB4); list.AddRange(new Byte[9]);
+                            list.Add(Basic.BUT_CODE_EMPTY); list.AddRange(new Byte[9]);
                         }
                         break;
                     }
                 case PassButtonTag:
-                        list.Add(0xB1);  list.Add((Byte)((PassButtonElement)ElemButtonType).AttrValue.Value); list.AddRange(new Byte[8]);
+                        list.Add(Basic.BUT_CODE_PASS_NUM);  list.Add((Byte)((PassButtonElement)ElemButtonType).AttrValue.Value); list.AddRange(new Byte[8]);
                         break;
                 case PassClearButtonTag:
-                        list.Add(0xB2); list.AddRange(new Byte[9]);
+                        list.Add(Basic.BUT_CODE_PASS_CLR); list.AddRange(new Byte[9]);
                         break;
                 case PassConfirmButtonTag:
-                        list.Add(0xB3); list.AddRange(new Byte[9]);
+                        list.Add(Basic.BUT_CODE_PASS_SET); list.AddRange(new Byte[9]);
                         break;
             }
 

@@ -223,27 +223,27 @@ namespace lcdButtonConfigParser.Xml.Elements
                 switch (this.AttrHorizontalAlignment.Value)
                 {
                     case "Left":
-                        xx = button.AttrMargin.Value[0] + 5;
+                        xx = button.AttrMargin.Value[0] + HorizontalAlignmentAttribute.Span;
                         break;
                     case "Center":
                         xx = button.AttrMargin.Value[0] + button.AttrWidth.Value / 2;
                         break;
                     case "Right":
                         // The last pixel is width - 1, then 5 px inward.
-                        xx = button.AttrMargin.Value[0] + (button.AttrWidth.Value - 1 - 5);
+                        xx = button.AttrMargin.Value[0] + (button.AttrWidth.Value - 1 - HorizontalAlignmentAttribute.Span);
                         break;
                 }
 
                 switch (this.AttrVerticalAlignment.Value)
                 {
                     case VerticalAlignmentAttribute.Top:
-                        yy = button.AttrMargin.Value[1] + 5;
+                        yy = button.AttrMargin.Value[1] + VerticalAlignmentAttribute.Span;
                         break;
                     case VerticalAlignmentAttribute.Center:
                         yy = button.AttrMargin.Value[1] + button.AttrHeight.Value / 2;
                         break;
                     case VerticalAlignmentAttribute.Bottom:
-                        yy = button.AttrMargin.Value[1] + (button.AttrHeight.Value - 1 - 5);
+                        yy = button.AttrMargin.Value[1] + (button.AttrHeight.Value - 1 - VerticalAlignmentAttribute.Span);
                         break;
                 }
 

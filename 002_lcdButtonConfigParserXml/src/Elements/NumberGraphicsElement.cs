@@ -24,7 +24,7 @@ namespace lcdButtonConfigParser.Xml.Elements
         {
             // Slots 0-9 are digits, 10 is Empty, 11 is Minus, 12 is Plus; the order fixes the
             // layout of the bytes written.
-            AttrGraphics = new String[13];
+            AttrGraphics = new String[Basic.NUM_GRAPHICS_COUNT + Basic.NUM_GRAPHICS_EXTRA_COUNT];
             buildObject(logReader);
         }
 
@@ -118,11 +118,11 @@ namespace lcdButtonConfigParser.Xml.Elements
             String[] names = { "Digit0", "Digit1", "Digit2", "Digit3", "Digit4", "Digit5", "Digit6", "Digit7", "Digit8", "Digit9", "Empty", "Minus", "Plus" };
             // Minus and Plus (indices 11 and 12) are optional: absent ones become empty strings
             // without a missing-attribute log.
-            for (int i = 0; i < 13; i++)
+            for (int i = 0; i < Basic.NUM_GRAPHICS_COUNT + Basic.NUM_GRAPHICS_EXTRA_COUNT; i++)
             {
                 if (AttrGraphics[i] == null)
                 {
-                    if (i < 11) missingAttr.Add(names[i]);
+                    if (i < Basic.NUM_GRAPHICS_COUNT) missingAttr.Add(names[i]);
                     AttrGraphics[i] = "";
                 }
                 else

@@ -50,14 +50,14 @@ namespace lcdButtonConfigParser.Xml.Elements
                         // It is parsed before the count check so the reader moves past the element
                         // even when it is dropped; the index passed is the count when it is found.
                         NumberGraphicsElement gr = new NumberGraphicsElement(logReader.getElementLogReader(ElemGraphics.Count));
-                        if (ElemGraphics.Count < 128)
+                        if (ElemGraphics.Count < Basic.ALL_NUM_ARRAY_MAX_SIZE)
                         {
                             ElemGraphics.Add(gr);
                         }
                         else
                         {
                             /* MAX OF 128 NUMBER GRAPHICS */
-                            logReader.addLogTooManyElements(NumberGraphicsSetTag, NumberGraphicsTag, 128);
+                            logReader.addLogTooManyElements(NumberGraphicsSetTag, NumberGraphicsTag, Basic.ALL_NUM_ARRAY_MAX_SIZE);
                         }
                         break;
                     default: /* UNKNOWN ELEMENT FOUND */

@@ -50,13 +50,13 @@ namespace lcdButtonConfigParser.Xml.Elements
             int i, j, pageNum = 0;
             // Each page spans 0x20000 bytes; the last 16 bytes (offset 0x1fff0) hold the MD5 of
             // the first 131056 bytes.
-            List<SaveMessage>[] pages = new List<SaveMessage>[239];
+            List<SaveMessage>[] pages = new List<SaveMessage>[Basic.PAGE_MAX_COUNT];
 
-            int sceneBegin = 0, sceneEnd = 64;
+            int sceneBegin = Basic.USER_SCENE_PAGE, sceneEnd = Basic.USER_BAR_PAGE;
             if ( serviceSceneFlag )
             {
-                sceneBegin = 235;
-                sceneEnd = 236;
+                sceneBegin = Basic.SYSTEM_SCENE_PAGE;
+                sceneEnd = Basic.SYSTEM_BAR_PAGE;
             }
 
             pageNum = sceneBegin;
@@ -79,7 +79,7 @@ namespace lcdButtonConfigParser.Xml.Elements
 
                         // Unwritten bytes stay zero in the hashed image, so the digest covers gaps
                         // as zero-filled.
-                        tmpData = new byte[131056];
+                        tmpData = new byte[Page.MD5_ADDRESS];
                         foreach ( SaveMessage sm in messList )
                         {
                             // Bytes 6 to 9 of a message carry the big-endian flash address; the
@@ -90,7 +90,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                                 tmpData[offset + j] = sm.Data[10 + j];
                         }
                         itemData = md5Provider.ComputeHash( tmpData );
-                        pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | 0x1fff0, itemData ) );
+                        pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | Page.MD5_ADDRESS, itemData ) );
                     }
                 }
                 else
@@ -106,7 +106,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             // Save Bar Graphics
             addrFlash = addrTmp = ( serviceSceneFlag ? 0x1d80000U : 0x800000U );
             if ( serviceSceneFlag )
-                pageNum = 236;
+                pageNum = Basic.SYSTEM_BAR_PAGE;
             messList = new List<SaveMessage>();
             j = 0;
             foreach ( BarGraphicsElement barGraph in ElemBarGraphics.ElemGraphics )
@@ -123,7 +123,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                     pages[pageNum] = new List<SaveMessage>();
                     pages[pageNum].AddRange( messList );
 
-                    tmpData = new byte[131056];
+                    tmpData = new byte[Page.MD5_ADDRESS];
                     foreach ( SaveMessage sm in messList )
                     {
                         uint offset = ( ( (uint)sm.Data[6] << 24 ) | ( (uint)sm.Data[7] << 16 ) | ( (uint)sm.Data[8] << 8 ) | sm.Data[9] ) - addrTmp;
@@ -131,7 +131,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                             tmpData[offset + i] = sm.Data[10 + i];
                     }
                     itemData = md5Provider.ComputeHash( tmpData );
-                    pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | 0x1fff0, itemData ) );
+                    pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | Page.MD5_ADDRESS, itemData ) );
 
                     pageNum++;
                     messList = new List<SaveMessage>();
@@ -148,7 +148,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                 pages[pageNum] = new List<SaveMessage>();
                 pages[pageNum].AddRange( messList );
 
-                tmpData = new byte[131056];
+                tmpData = new byte[Page.MD5_ADDRESS];
                 foreach ( SaveMessage sm in messList )
                 {
                     uint offset = ( ( (uint)sm.Data[6] << 24 ) | ( (uint)sm.Data[7] << 16 ) | ( (uint)sm.Data[8] << 8 ) | sm.Data[9] ) - addrTmp;
@@ -156,16 +156,16 @@ namespace lcdButtonConfigParser.Xml.Elements
                         tmpData[offset + i] = sm.Data[10 + i];
                 }
                 itemData = md5Provider.ComputeHash( tmpData );
-                pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | 0x1fff0, itemData ) );
+                pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | Page.MD5_ADDRESS, itemData ) );
 
                 pageNum++;
             }
 
             // State graphics always go to page 74 (or 237), whatever page the bar graphics ended
             // on.
-            pageNum = 74;
+            pageNum = Basic.USER_STATE_PAGE;
             if ( serviceSceneFlag )
-                pageNum = 237;
+                pageNum = Basic.SYSTEM_STATE_PAGE;
             addrFlash = (uint)( 0x20000 * pageNum );
             addrTmp = (uint)( 0x20000 * pageNum );
             flashData = new List<byte>();
@@ -201,7 +201,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             pages[pageNum] = new List<SaveMessage>();
             pages[pageNum].AddRange( messList );
 
-            tmpData = new byte[131056];
+            tmpData = new byte[Page.MD5_ADDRESS];
             foreach ( SaveMessage sm in messList )
             {
                 uint offset = ( ( (uint)sm.Data[6] << 24 ) | ( (uint)sm.Data[7] << 16 ) | ( (uint)sm.Data[8] << 8 ) | sm.Data[9] ) - addrTmp;
@@ -209,13 +209,13 @@ namespace lcdButtonConfigParser.Xml.Elements
                     tmpData[offset + i] = sm.Data[10 + i];
             }
             itemData = md5Provider.ComputeHash( tmpData );
-            pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | 0x1fff0, itemData ) );
+            pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | Page.MD5_ADDRESS, itemData ) );
 
             pageNum++;
             // The increment above is overridden; number graphics always use page 75 (or 238).
-            pageNum = 75;
+            pageNum = Basic.USER_NUMBER_PAGE;
             if ( serviceSceneFlag )
-                pageNum = 238;
+                pageNum = Basic.SYSTEM_NUMBER_PAGE;
 
             addrFlash = addrTmp = (uint)( 0x20000 * pageNum );
             messList = new List<SaveMessage>();
@@ -231,7 +231,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             pages[pageNum] = new List<SaveMessage>();
             pages[pageNum].AddRange( messList );
 
-            tmpData = new byte[131056];
+            tmpData = new byte[Page.MD5_ADDRESS];
             foreach ( SaveMessage sm in messList )
             {
                 uint offset = ( ( (uint)sm.Data[6] << 24 ) | ( (uint)sm.Data[7] << 16 ) | ( (uint)sm.Data[8] << 8 ) | sm.Data[9] ) - addrTmp;
@@ -239,12 +239,12 @@ namespace lcdButtonConfigParser.Xml.Elements
                     tmpData[offset + i] = sm.Data[10 + i];
             }
             itemData = md5Provider.ComputeHash( tmpData );
-            pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | 0x1fff0, itemData ) );
+            pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | Page.MD5_ADDRESS, itemData ) );
 
             // Wake-up and PID data exist only in the normal layout, on page 76.
             if ( !serviceSceneFlag )
             {
-                pageNum = 76;
+                pageNum = Basic.USER_PIDS_PAGE;
                 addrFlash = addrTmp = (uint)( 0x20000 * pageNum );
                 flashData = new List<byte>();
                 messList = new List<SaveMessage>();
@@ -260,7 +260,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                 // Count byte followed by four 14-byte slots; unused slots are zero-filled so the
                 // block length stays fixed.
                 pidRegisters.Add( (byte)ElemPids.Count );
-                for ( i = 0; i < 4; i++ )
+                for ( i = 0; i < Basic.PIDS_ARRAY_MAX_SIZE; i++ )
                 {
                     if ( i < ElemPids.Count )
                         pidRegisters.AddRange( ElemPids[i].ToBytes() );
@@ -274,7 +274,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                 pages[pageNum] = new List<SaveMessage>();
                 pages[pageNum].AddRange( messList );
 
-                tmpData = new byte[131056];
+                tmpData = new byte[Page.MD5_ADDRESS];
                 foreach ( SaveMessage sm in messList )
                 {
                     uint offset = ( ( (uint)sm.Data[6] << 24 ) | ( (uint)sm.Data[7] << 16 ) | ( (uint)sm.Data[8] << 8 ) | sm.Data[9] ) - addrTmp;
@@ -282,7 +282,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                         tmpData[offset + i] = sm.Data[10 + i];
                 }
                 itemData = md5Provider.ComputeHash( tmpData );
-                pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | 0x1fff0, itemData ) );
+                pages[pageNum].AddRange( SaveMessage.getObjects( addrTmp | Page.MD5_ADDRESS, itemData ) );
             }
 
             return pages;
@@ -315,10 +315,10 @@ namespace lcdButtonConfigParser.Xml.Elements
                         // The scene is parsed even past the limit so the reader moves past it;
                         // only the first 64 are kept.
                         SceneElement newScene = new SceneElement( logReader.getElementLogReader( ElemScenes.Count ) );
-                        if ( ElemScenes.Count < 64 )
+                        if ( ElemScenes.Count < Basic.SCENES_ARRAY_MAX_SIZE )
                             ElemScenes.Add( newScene );
                         else
-                            logReader.addLogTooManyElements( ProjectTag, SceneTag, 64 );
+                            logReader.addLogTooManyElements( ProjectTag, SceneTag, Basic.SCENES_ARRAY_MAX_SIZE );
                         break;
 
                     case NumberGraphicsSetTag:
@@ -338,10 +338,10 @@ namespace lcdButtonConfigParser.Xml.Elements
                         // Same as scenes: extra PID elements are consumed and logged, only the
                         // first 4 are kept.
                         PidControllerElement newPid = new PidControllerElement( logReader.getElementLogReader( ElemPids.Count ) );
-                        if ( ElemPids.Count < 4 )
+                        if ( ElemPids.Count < Basic.PIDS_ARRAY_MAX_SIZE )
                             ElemPids.Add( newPid );
                         else
-                            logReader.addLogTooManyElements( ProjectTag, PidControllerTag, 4 );
+                            logReader.addLogTooManyElements( ProjectTag, PidControllerTag, Basic.PIDS_ARRAY_MAX_SIZE );
                         break;
 
                     case WakeUpTag:

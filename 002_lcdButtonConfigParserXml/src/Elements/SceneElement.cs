@@ -113,7 +113,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             list.AddRange(bufHexBytes);
 
             // dodaj do wiadomości z ilościami elementów
-            mess.AddRange(SaveMessage.getObjects(sceneId | 0x0000u, Utils.appendCrc(list.ToArray())));
+            mess.AddRange(SaveMessage.getObjects(sceneId | Page.INFO_ADDRESS, Utils.appendCrc(list.ToArray())));
 
             // wszystkie elementy
             data = new List<byte>();
@@ -147,7 +147,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             }
 
             // dodaj do wiadomości z ich struktur
-            mess.AddRange(SaveMessage.getObjects(sceneId | 0x004Fu, Utils.appendCrc(data.ToArray())));
+            mess.AddRange(SaveMessage.getObjects(sceneId | Page.CONTROL_ADDRESS, Utils.appendCrc(data.ToArray())));
 
             // wszystkie elementy
             data = new List<byte>();
@@ -166,10 +166,11 @@ namespace lcdButtonConfigParser.Xml.Elements
             }
 
             // dodaj do wiadomości z ich obrazami
-            mess.AddRange(SaveMessage.getObjects(sceneId | 0xA27u, data.ToArray()));
+            mess.AddRange(SaveMessage.getObjects(sceneId | Page.GRAPH_ADDRESS, data.ToArray()));
 
             // wszystkie słowniki
-            uint[] ids = { 6127, 13120, 20113, 27106, 34099, 41092, 48085, 55078 };
+            uint[] ids = { Page.TEXT_LANG0_ADDRESS, Page.TEXT_LANG1_ADDRESS, Page.TEXT_LANG2_ADDRESS, Page.TEXT_LANG3_ADDRESS,
+                            Page.TEXT_LANG4_ADDRESS, Page.TEXT_LANG5_ADDRESS, Page.TEXT_LANG6_ADDRESS, Page.TEXT_LANG7_ADDRESS };
             {
                 for (int i = 0; i < dict.LangsList.Count; i++)
                 {
@@ -224,11 +225,11 @@ namespace lcdButtonConfigParser.Xml.Elements
                         // element is still parsed and logged, and it does not use up an index.
                         BarElement bar = new BarElement(logReader.getElementLogReader(ElemBars.Count));
                         // 4 bajty na jeden pasek
-                        if ((elBytes + 4) > 252)
+                        if ((elBytes + Basic.BAR_WEIGHT) > Basic.SCENE_MAX_WEIGHT)
                             logReader.addLogSceneTooMuchWeight();
                         else
                         {
-                            elBytes += 4;
+                            elBytes += Basic.BAR_WEIGHT;
                             ElemBars.Add(bar);
                         }
                         break;
@@ -236,11 +237,11 @@ namespace lcdButtonConfigParser.Xml.Elements
                     case StateTag:
                         StateElement state = new StateElement(logReader.getElementLogReader(ElemStates.Count));
                         // 2 bajty na jeden stan
-                        if ((elBytes + 2) > 252)
+                        if ((elBytes + Basic.STATE_WEIGHT) > Basic.SCENE_MAX_WEIGHT)
                             logReader.addLogSceneTooMuchWeight();
                         else
                         {
-                            elBytes += 2;
+                            elBytes += Basic.STATE_WEIGHT;
                             ElemStates.Add(state);
                         }
                         break;
@@ -248,11 +249,11 @@ namespace lcdButtonConfigParser.Xml.Elements
                     case NumberTag:
                         NumberElement number = new NumberElement(logReader.getElementLogReader(ElemNumbers.Count));
                         // 4 bajty na jedną liczbę
-                        if ((elBytes + 4) > 252)
+                        if ((elBytes + Basic.NUMBER_WEIGHT) > Basic.SCENE_MAX_WEIGHT)
                             logReader.addLogSceneTooMuchWeight();
                         else
                         {
-                            elBytes += 4;
+                            elBytes += Basic.NUMBER_WEIGHT;
                             ElemNumbers.Add(number);
                         }
                         break;
@@ -260,11 +261,11 @@ namespace lcdButtonConfigParser.Xml.Elements
                     case LabelTag:
                         LabelElement label = new LabelElement(logReader.getElementLogReader(ElemLabels.Count));
                         // 4 bajty na jedną etykietę
-                        if ((elBytes + 4) > 252)
+                        if ((elBytes + Basic.LABEL_WEIGHT) > Basic.SCENE_MAX_WEIGHT)
                             logReader.addLogSceneTooMuchWeight();
                         else
                         {
-                            elBytes += 4;
+                            elBytes += Basic.LABEL_WEIGHT;
                             ElemLabels.Add(label);
                         }
                         break;
@@ -272,11 +273,11 @@ namespace lcdButtonConfigParser.Xml.Elements
                     case ImageTag:
                         ImageElement image = new ImageElement(logReader.getElementLogReader(ElemImages.Count));
                         // 1 bajt na jeden obrazek
-                        if ((elBytes + 1) > 252)
+                        if ((elBytes + Basic.IMAGE_WEIGHT) > Basic.SCENE_MAX_WEIGHT)
                             logReader.addLogSceneTooMuchWeight();
                         else
                         {
-                            elBytes++;
+                            elBytes += Basic.IMAGE_WEIGHT;
                             ElemImages.Add(image);
                         }
                         break;
@@ -284,11 +285,11 @@ namespace lcdButtonConfigParser.Xml.Elements
                     case ButtonTag:
                         ButtonElement button = new ButtonElement(logReader.getElementLogReader(ElemButtons.Count));
                         // 4 bajty na jeden przycisk
-                        if ((elBytes + 4) > 252)
+                        if ((elBytes + Basic.BUTTON_WEIGHT) > Basic.SCENE_MAX_WEIGHT)
                             logReader.addLogSceneTooMuchWeight();
                         else
                         {
-                            elBytes += 4;
+                            elBytes += Basic.BUTTON_WEIGHT;
                             ElemButtons.Add(button);
                         }
                         break;

@@ -50,10 +50,10 @@ namespace lcdButtonConfigParser.Xml.Elements
                     // Each child is parsed before the limit is checked, so extra elements are
                     // consumed and their own errors still logged.
                     StateGraphicsElement stateGraphics = new StateGraphicsElement(logReader.getElementLogReader(ElemGraphics.Count));
-                    if (ElemGraphics.Count < 1024)
+                    if (ElemGraphics.Count < Basic.ALL_STATE_ARRAY_MAX_SIZE)
                         ElemGraphics.Add(stateGraphics);
                     else
-                        logReader.addLogTooManyElements(StateGraphicsSetTag, StateGraphicsTag, 1024);
+                        logReader.addLogTooManyElements(StateGraphicsSetTag, StateGraphicsTag, Basic.ALL_STATE_ARRAY_MAX_SIZE);
                 }
                 else
                 {

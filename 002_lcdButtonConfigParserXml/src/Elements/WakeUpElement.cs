@@ -70,7 +70,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             else
             {
                 data.Add((byte)ElemRegisterValueList.Count);
-                for (int i = 0; i < 16; i++)
+                for (int i = 0; i < Basic.REG_VAL_ARRAY_MAX_SIZE; i++)
                 {
                     if (i < ElemRegisterValueList.Count)
                         data.AddRange(ElemRegisterValueList[i].ToBytes());
@@ -103,10 +103,10 @@ namespace lcdButtonConfigParser.Xml.Elements
                 {
                     // Extra values are parsed, logged past 16, and then dropped.
                     RegisterValueElement register = new RegisterValueElement(logReader.getElementLogReader(ElemRegisterValueList.Count));
-                    if (ElemRegisterValueList.Count < 16)
+                    if (ElemRegisterValueList.Count < Basic.REG_VAL_ARRAY_MAX_SIZE)
                         ElemRegisterValueList.Add(register);
                     else
-                        logReader.addLogTooManyElements(WakeUpTag, RegisterValueTag, 16);
+                        logReader.addLogTooManyElements(WakeUpTag, RegisterValueTag, Basic.REG_VAL_ARRAY_MAX_SIZE);
                 }
                 else
                 {
