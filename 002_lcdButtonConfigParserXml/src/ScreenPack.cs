@@ -18,67 +18,67 @@ namespace lcdButtonConfigParser.Xml
         public static ScreenPack readScreen(BinaryReader binReader)
         {
             ScreenPack screen = new ScreenPack();
-            byte[] tmpbytes = new byte[2];
-            byte[] pageSize = new byte[2];
+            byte[] crc = new byte[2];
+            byte[] blocks = new byte[2];
             byte[] background = new byte[2];
             byte[] scrId = new byte[1];
 
-            binReader.Read(tmpbytes, 0, 2);
-            binReader.Read(pageSize, 0, 2);
+            binReader.Read(crc, 0, 2);
+            binReader.Read(blocks, 0, 2);
             binReader.Read(background, 0, 2);
             binReader.Read(scrId, 0, 1);
 
-            int bytesCount = (pageSize[1] << 8) + pageSize[0];
-            screen.ScreenCrc = (UInt16)((tmpbytes[1] << 8) | tmpbytes[0]);
+            int blockCount = (blocks[1] << 8) + blocks[0];
+            screen.ScreenCrc = (UInt16)((crc[1] << 8) | crc[0]);
             screen.Background = (UInt16)((background[1] << 8) | background[0]);
             screen.ScreenId = scrId[0];
-            for (int i = 0; i < bytesCount; i++)
+            for (int i = 0; i < blockCount; i++)
             {
-                byte[] vCount = new byte[2];
-                byte[] geometry = new byte[3];
-                byte[] layer = new byte[1];
+                byte[] blockLength = new byte[2];
+                byte[] offset = new byte[3];
+                byte[] runs = new byte[1];
                 List<byte> data = null;
 
-                binReader.Read(vCount, 0, 2);
-                binReader.Read(geometry, 0, 3);
-                binReader.Read(layer, 0, 1);
+                binReader.Read(blockLength, 0, 2);
+                binReader.Read(offset, 0, 3);
+                binReader.Read(runs, 0, 1);
 
                 // The stored length counts 4 bytes that are not encoded data, so a value of 20
                 // leaves 16 bytes to read.
-                int imageCodeLen = (vCount[1] << 8) + vCount[0];
+                int imageCodeLen = (blockLength[1] << 8) + blockLength[0];
                 imageCodeLen -= 4;
                 byte[] tmp = new byte[imageCodeLen];
                 binReader.Read(tmp, 0, imageCodeLen);
                 data = new List<byte>(tmp);
-                int count = layer[0];
+                int count = runs[0];
                 List<byte> resultArr = new List<byte>();
-                // Each decoded block starts with the three geometry bytes in reverse order.
-                resultArr.Add(geometry[2]);
-                resultArr.Add(geometry[1]);
-                resultArr.Add(geometry[0]);
+                // Each decoded block starts with the three offset bytes in reverse order.
+                resultArr.Add(offset[2]);
+                resultArr.Add(offset[1]);
+                resultArr.Add(offset[0]);
                 for (int k = 0; k < count; k++)
                 {
-                    byte num = data[0];
+                    byte runLength = data[0];
                     data.RemoveAt(0);
                     // Top bit set: the low 7 bits give a count of literal 2-byte pixels. Clear:
                     // one 2-byte color repeated count times. Pixel bytes are output high byte
                     // first.
-                    if ((num & (1 << 7)) != 0)
+                    if ((runLength & (1 << 7)) != 0)
                     {
-                        num &= 0x7F;
-                        for (int j = 0; j < num; j++)
+                        runLength &= 0x7F;
+                        for (int j = 0; j < runLength; j++)
                         {
                             resultArr.Add(data[j * 2 + 1]);
                             resultArr.Add(data[j * 2 + 0]);
                         }
-                        data.RemoveRange(0, num * 2);
+                        data.RemoveRange(0, runLength * 2);
                     }
                     else
                     {
                         byte[] color = data.GetRange(0, 2).ToArray();
                         data.RemoveRange(0, 2);
 
-                        for (int j = 0; j < num; j++)
+                        for (int j = 0; j < runLength; j++)
                         {
                             resultArr.Add(color[1]);
                             resultArr.Add(color[0]);

@@ -81,9 +81,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             logReader.Reader.Read();
             while ( logReader.Reader.Depth > depth )
             {
-                string name = logReader.Reader.Name;
-
-                switch ( name )
+                switch ( logReader.Reader.Name )
                 {
                     default:
                         logReader.addLogUnknownElement();

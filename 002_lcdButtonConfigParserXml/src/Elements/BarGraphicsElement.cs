@@ -79,7 +79,6 @@ namespace lcdButtonConfigParser.Xml.Elements {
 
             logReader.Reader.Read();
             while (logReader.Reader.Depth > depth) {
-                String tagName = logReader.Reader.Name;
                 logReader.addLogUnknownElement();
                 logReader.Reader.Read();
             }
@@ -130,10 +129,9 @@ namespace lcdButtonConfigParser.Xml.Elements {
                 if(AttrGraphics[i] == null) AttrGraphics[i] = "";
                 else
                 {
-                    string graphFile = AttrGraphics[i];
-                    // Every slot that is set is passed to the missing-file log, whether or not the
+                                        // Every slot that is set is passed to the missing-file log, whether or not the
                     // file is there.
-                    logReader.addLogFileNotExists(graphFile);
+                    logReader.addLogFileNotExists(AttrGraphics[i]);
                 }
             }
 

@@ -33,10 +33,8 @@ namespace lcdButtonConfigParser.Xml.Elements
             logReader.Reader.Read();
             while (logReader.Reader.Depth > depth) // подчиненные элементы
             {
-                string name = logReader.Reader.Name;
-
                 BarGraphicsElement barGraphicsElement;
-                switch (name)
+                switch (logReader.Reader.Name)
                 {
                     case BarGraphicsTag:
                         {
@@ -74,7 +72,6 @@ namespace lcdButtonConfigParser.Xml.Elements
             // No attributes are defined here; each one is logged as unknown.
             while (logReader.Reader.MoveToNextAttribute())
             {
-                string name = logReader.Reader.Name;
                 logReader.addLogUnknownAttribute();
             }
         }

@@ -183,25 +183,25 @@ namespace lcdButtonConfigParser.Xml.Elements
                     #region label / image
                     case LabelTag:
                         {
-                            Element label = new LabelElement(logReader.getElementLogReader(), this);
-                            if (ElemLabel == null) ElemLabel = (LabelElement)label; else logReader.addLogElementRepeate(label);
+                            LabelElement label = new LabelElement(logReader.getElementLogReader(), this);
+                            if (ElemLabel == null) ElemLabel = label; else logReader.addLogElementRepeate(label);
                             break;
                         }
                     case ImageTag:
                         {
                             // The image gets the button's margin, so attributes must be read
                             // before children.
-                            Element i = new ImageElement(logReader.getElementLogReader(), AttrMargin);
+                            ImageElement i = new ImageElement(logReader.getElementLogReader(), AttrMargin);
                             // Types other than "On" and "Off" are silently dropped.
-                            switch (((ImageElement)i).AttrType.Value)
+                            switch (i.AttrType.Value)
                             { 
                                 case "On": {
-                                    if (ElemImageOn == null) ElemImageOn = (ImageElement)i; else logReader.addLogButtonImageRepeate("On");
+                                    if (ElemImageOn == null) ElemImageOn = i; else logReader.addLogButtonImageRepeate("On");
                                     break;
                                 }
                                 case "Off":
                                 {
-                                    if (ElemImageOff == null) ElemImageOff = (ImageElement)i; else logReader.addLogButtonImageRepeate("Off");
+                                    if (ElemImageOff == null) ElemImageOff = i; else logReader.addLogButtonImageRepeate("Off");
                                     break;
                                 }
                             }
@@ -213,8 +213,8 @@ namespace lcdButtonConfigParser.Xml.Elements
                             // element for the single slot.
                             if (logReader.Reader.NodeType == XmlNodeType.Text)
                             {
-                                Element label = new LabelElement(this, Utils.removeSpecialChars(logReader.Reader.Value));
-                                if (ElemLabel == null) ElemLabel = (LabelElement)label; else logReader.addLogElementRepeate(label);
+                                LabelElement label = new LabelElement(this, Utils.removeSpecialChars(logReader.Reader.Value));
+                                if (ElemLabel == null) ElemLabel = label; else logReader.addLogElementRepeate(label);
                             }
                             else logReader.addLogUnknownElement();
                             logReader.Reader.Read();

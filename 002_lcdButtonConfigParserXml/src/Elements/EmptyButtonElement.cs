@@ -34,8 +34,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             // node it holds.
             while (logReader.Reader.Depth > mainDepth)
             {
-                string tag = logReader.Reader.Name;
-                switch (tag)
+                switch (logReader.Reader.Name)
                 {
                     default: /* UNKNOWN ELEMENT FOUND */
                         logReader.addLogUnknownElement();

@@ -53,9 +53,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             logReader.Reader.Read();
             while ( logReader.Reader.Depth > depth )
             {
-                string name = logReader.Reader.Name;
-
-                switch ( name )
+                switch ( logReader.Reader.Name )
                 {
                     default:
                         logReader.addLogUnknownElement();
@@ -123,8 +121,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             {
                 // Every given Source is passed to the file-existence check; an absent Source
                 // becomes an empty string.
-                string tmp = AttrSource;
-                logReader.addLogFileNotExists(tmp);
+                logReader.addLogFileNotExists(AttrSource);
             }
 
             if ( missAttrStringList.Count > 0 )

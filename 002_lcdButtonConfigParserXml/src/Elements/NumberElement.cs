@@ -76,7 +76,6 @@ namespace lcdButtonConfigParser.Xml.Elements {
 
             logReader.Reader.Read();
             while (logReader.Reader.Depth > depth) {
-                String tagName = logReader.Reader.Name;
                 logReader.addLogUnknownElement();
                 logReader.Reader.Read();
             }

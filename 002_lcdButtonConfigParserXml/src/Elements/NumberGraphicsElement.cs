@@ -71,7 +71,6 @@ namespace lcdButtonConfigParser.Xml.Elements
             // attributes.
             while (logReader.Reader.Depth > current_depth)
             {
-                String elem = logReader.Reader.Name;
                 logReader.addLogUnknownElement();
                 logReader.Reader.Read();
             }
@@ -127,10 +126,9 @@ namespace lcdButtonConfigParser.Xml.Elements
                 }
                 else
                 {
-                    String path = AttrGraphics[i];
-                    // Every graphic path that was given is passed to addLogFileNotExists, which
+                                        // Every graphic path that was given is passed to addLogFileNotExists, which
                     // receives each path.
-                    logReader.addLogFileNotExists(path);
+                    logReader.addLogFileNotExists(AttrGraphics[i]);
                 }
             }
 

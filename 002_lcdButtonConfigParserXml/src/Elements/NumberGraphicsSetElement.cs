@@ -43,8 +43,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             // Any other child is logged as unknown and skipped one node at a time.
             while (logReader.Reader.Depth > mainDepth)
             {
-                string tag = logReader.Reader.Name;
-                switch (tag)
+                switch (logReader.Reader.Name)
                 {
                     case NumberGraphicsTag:
                         // It is parsed before the count check so the reader moves past the element

@@ -34,9 +34,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             logReader.Reader.Read();
             while ( logReader.Reader.Depth > depth )
             {
-                string name = logReader.Reader.Name;
-
-                switch ( name )
+                switch ( logReader.Reader.Name )
                 {
                     default:
                         logReader.addLogUnknownElement();
@@ -60,7 +58,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                     case "Value":
                         // Accepts the full 16-bit range here so that the digit limit is reported
                         // by the check below.
-                        AttrValue = new NumberAttribute( logReader.getAttributeLogReader(), 0, (ushort)UInt16.MaxValue);
+                        AttrValue = new NumberAttribute( logReader.getAttributeLogReader(), 0, UInt16.MaxValue);
                         break;
 
                     default:
@@ -71,7 +69,7 @@ namespace lcdButtonConfigParser.Xml.Elements
 
             if ( AttrValue == null )
             {
-                AttrValue = new NumberAttribute( (ushort)0 );
+                AttrValue = new NumberAttribute( 0 );
             }
 
             if ( AttrValue.Value > 9 )

@@ -53,8 +53,8 @@ namespace lcdButtonConfigParser.Xml.Elements {
         public byte[] ToBytes()
         {
             List<byte> result = new List<byte>();
-            result.Add((byte)(0x4F));
-            result.Add((byte)(0x4B));
+            result.Add(0x4F);
+            result.Add(0x4B);
             // A 0 placeholder is written at index 2 now and replaced with the flag bits once every
             // field is known.
             byte tmp = 0;
@@ -135,7 +135,6 @@ namespace lcdButtonConfigParser.Xml.Elements {
 
             logReader.Reader.Read();
             while (logReader.Reader.Depth > depth) {
-                String tagName = logReader.Reader.Name;
                 logReader.addLogUnknownElement();
                 logReader.Reader.Read();
             }

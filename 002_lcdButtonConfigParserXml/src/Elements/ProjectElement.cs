@@ -307,9 +307,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             logReader.Reader.Read();
             while ( logReader.Reader.Depth > depth )
             {
-                string name = logReader.Reader.Name;
-
-                switch ( name )
+                switch ( logReader.Reader.Name )
                 {
                     case SceneTag:
                         // The scene is parsed even past the limit so the reader moves past it;

@@ -52,8 +52,7 @@ namespace lcdButtonConfigParser.Xml.Elements
 
             while (logReader.Reader.Depth > mainDepth)
             {
-                string tag = logReader.Reader.Name;
-                switch (tag)
+                switch (logReader.Reader.Name)
                 {
                     // No child elements are allowed here; each child node is logged and skipped
                     // one node at a time.
@@ -82,7 +81,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                         break;
                     case "Value":
                         // Value accepts 0 to 65535 only.
-                        AttrValue = new NumberAttribute(logReader.getAttributeLogReader(), (ushort)0, (ushort)65535);
+                        AttrValue = new NumberAttribute(logReader.getAttributeLogReader(), 0, 65535);
                         break;
                     default:
                         logReader.addLogUnknownAttribute();

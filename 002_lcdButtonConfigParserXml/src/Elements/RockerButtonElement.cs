@@ -51,7 +51,6 @@ namespace lcdButtonConfigParser.Xml.Elements
             // Child nodes are not allowed; each one is logged and skipped.
             while (logReader.Reader.Depth > depth) // подчиненные элементы удаляем
             {
-                string name = logReader.Reader.Name;
                 logReader.addLogUnknownElement();
                 logReader.Reader.Read();
             }

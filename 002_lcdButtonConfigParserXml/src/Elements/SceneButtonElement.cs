@@ -53,7 +53,6 @@ namespace lcdButtonConfigParser.Xml.Elements {
             // Any child node is unexpected here; each one is logged and skipped rather than
             // parsed.
             while (logReader.Reader.Depth > depth) {
-                String tagName = logReader.Reader.Name;
                 logReader.addLogUnknownElement();
                 logReader.Reader.Read();
             }

@@ -174,23 +174,20 @@ namespace lcdButtonConfigParser.Xml.Elements
             {
                 for (int i = 0; i < dict.LangsList.Count; i++)
                 {
-                    uint tempId = ids[i];
                     data = new List<byte>();
                     foreach (LabelElement lab in ElemLabels)
                     {
                         // Text records follow the same order as the length table: labels, then
                         // buttons.
-                        byte[] bufdata = Utils.appendCrc(Utils.txtToData(dict.LangsList[i], lab));
-                        data.AddRange(bufdata);
+                        data.AddRange(Utils.appendCrc(Utils.txtToData(dict.LangsList[i], lab)));
                     }
 
                     foreach (ButtonElement but in ElemButtons)
                     {
-                        byte[] bufdata = Utils.appendCrc(Utils.txtToData(dict.LangsList[i], but.ElemLabel));
-                        data.AddRange(bufdata);
+                        data.AddRange(Utils.appendCrc(Utils.txtToData(dict.LangsList[i], but.ElemLabel)));
                     }
 
-                    mess.AddRange(SaveMessage.getObjects(sceneId | tempId, data.ToArray()));
+                    mess.AddRange(SaveMessage.getObjects(sceneId | ids[i], data.ToArray()));
                 }
             }
 
@@ -328,8 +325,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                 AttrBackground = "";
             else
             {
-                string file = AttrBackground;
-                logReader.addLogFileNotExists(file);
+                logReader.addLogFileNotExists(AttrBackground);
             }
 
             if (lstMissAttr.Count > 0)

@@ -54,7 +54,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             // one byte each.
             list.AddRange(Utils.marginToBytes(AttrMargin));
 
-            list.Add((Byte)0);
+            list.Add(0);
             // Before an id is assigned this passes null to idToBytes.
             list.AddRange(Utils.idToBytes(AttrGraphicstId));
 
@@ -82,7 +82,6 @@ namespace lcdButtonConfigParser.Xml.Elements
             logReader.Reader.Read();
             while (logReader.Reader.Depth > current_depth)
             {
-                String elem = logReader.Reader.Name;
                 logReader.addLogUnknownElement();
                 logReader.Reader.Read();
             }

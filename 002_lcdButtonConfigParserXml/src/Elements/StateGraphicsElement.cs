@@ -88,10 +88,9 @@ namespace lcdButtonConfigParser.Xml.Elements
                 if (AttrGraphics[i] == null) { miss.Add(tmpStr[i]); AttrGraphics[i] = ""; }
                 else
                 {
-                    string filename = AttrGraphics[i];
-                    // Every given path is queued; checkGraficsIntegrity later logs only those with
+                                        // Every given path is queued; checkGraficsIntegrity later logs only those with
                     // no image found.
-                    logReader.addLogFileNotExists(filename);
+                    logReader.addLogFileNotExists(AttrGraphics[i]);
                 }
 
             // All missing attributes are reported in one log line.

@@ -41,7 +41,6 @@ namespace lcdButtonConfigParser.Xml.Elements
             logReader.Reader.Read();
             while (logReader.Reader.Depth > current_depth)
             {
-                String elem = logReader.Reader.Name;
                 logReader.addLogUnknownElement();
                 logReader.Reader.Read();
             }
