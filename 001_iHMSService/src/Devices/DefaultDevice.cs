@@ -49,9 +49,8 @@ namespace iHMSService.Devices
             if(data != null && data.Length > 4)
             {
 			    int length = data.Length;
-			    // A frame needs at least five bytes: header plus four-byte trailer. C# has no
-			    // octal literals, so 051 and 060 are decimal 51 and 60.
-			    if (data[0] == 0xAA && data[length - 4] == 0xCC && data[length - 3] == 051 && data[length - 2] == 0xC3 && data[length - 1] == 060)
+			    // A frame needs at least five bytes: header plus four-byte trailer.
+			    if (data[0] == 0xAA && data[length - 4] == 0xCC && data[length - 3] == 0x33 && data[length - 2] == 0xC3 && data[length - 1] == 0x3C)
 			    {
 				    return true;
 			    }

@@ -22,218 +22,18 @@ namespace iHMSService.Logic
         /// </summary>
         public const int NO_RESP_ATTEMP = 5;
 
-        private System.EventHandler<DeviceFoundEventArgs> _deviceFound;
-        private System.EventHandler<ImageCheckSumReceivedEventArgs> _imageCheckSumReceived;
-        private System.EventHandler _communicationFinished;
-        private System.EventHandler _nextJob;
-        private System.EventHandler _noResponse;
-        private System.EventHandler _noCommunication;
-        private System.EventHandler _unrecognizedCommunication;
+        public event EventHandler<DeviceFoundEventArgs> DeviceFound;
+        public event EventHandler<ImageCheckSumReceivedEventArgs> ImageCheckSumReceived;
+        public event EventHandler CommunicationFinished;
+        public event EventHandler NextJob;
+        public event EventHandler NoResponse;
+        public event EventHandler NoCommunication;
+        public event EventHandler UnrecognizedCommunication;
         /// <summary>
         /// At most one no-response timer is pending. Every event raiser below disposes it first.
         /// </summary>
         protected Timer _noRespTimer;
         protected Timer _waitTimer;
-
-        public event System.EventHandler<DeviceFoundEventArgs> DeviceFound
-        {
-            // This is a lock-free add. The swap succeeds only if the field still holds the list
-            // that was read; otherwise the loop retries with the newer list, so concurrent
-            // subscribers never overwrite each other. Every add and remove accessor in this class
-            // uses the same loop.
-            add
-            {
-                System.EventHandler<DeviceFoundEventArgs> handler2;
-                System.EventHandler<DeviceFoundEventArgs> deviceFound = this._deviceFound;
-                do
-                {
-                    handler2 = deviceFound;
-                    System.EventHandler<DeviceFoundEventArgs> handler3 = (System.EventHandler<DeviceFoundEventArgs>) System.Delegate.Combine(handler2, value);
-                    deviceFound = System.Threading.Interlocked.CompareExchange<System.EventHandler<DeviceFoundEventArgs>>(ref this._deviceFound, handler3, handler2);
-                }
-                while (deviceFound != handler2);
-            }
-            remove
-            {
-                System.EventHandler<DeviceFoundEventArgs> handler2;
-                System.EventHandler<DeviceFoundEventArgs> deviceFound = this._deviceFound;
-                do
-                {
-                    handler2 = deviceFound;
-                    System.EventHandler<DeviceFoundEventArgs> handler3 = (System.EventHandler<DeviceFoundEventArgs>) System.Delegate.Remove(handler2, value);
-                    deviceFound = System.Threading.Interlocked.CompareExchange<System.EventHandler<DeviceFoundEventArgs>>(ref this._deviceFound, handler3, handler2);
-                }
-                while (deviceFound != handler2);
-            }
-        }
-
-        public event System.EventHandler<ImageCheckSumReceivedEventArgs> ImageCheckSumReceived
-        {
-            add
-            {
-                System.EventHandler<ImageCheckSumReceivedEventArgs> handler2;
-                System.EventHandler<ImageCheckSumReceivedEventArgs> imageCheckSumReceived = this._imageCheckSumReceived;
-                do
-                {
-                    handler2 = imageCheckSumReceived;
-                    System.EventHandler<ImageCheckSumReceivedEventArgs> handler3 = (System.EventHandler<ImageCheckSumReceivedEventArgs>) System.Delegate.Combine(handler2, value);
-                    imageCheckSumReceived = System.Threading.Interlocked.CompareExchange<System.EventHandler<ImageCheckSumReceivedEventArgs>>(ref this._imageCheckSumReceived, handler3, handler2);
-                }
-                while (imageCheckSumReceived != handler2);
-            }
-            remove
-            {
-                System.EventHandler<ImageCheckSumReceivedEventArgs> handler2;
-                System.EventHandler<ImageCheckSumReceivedEventArgs> imageCheckSumReceived = this._imageCheckSumReceived;
-                do
-                {
-                    handler2 = imageCheckSumReceived;
-                    System.EventHandler<ImageCheckSumReceivedEventArgs> handler3 = (System.EventHandler<ImageCheckSumReceivedEventArgs>) System.Delegate.Remove(handler2, value);
-                    imageCheckSumReceived = System.Threading.Interlocked.CompareExchange<System.EventHandler<ImageCheckSumReceivedEventArgs>>(ref this._imageCheckSumReceived, handler3, handler2);
-                }
-                while (imageCheckSumReceived != handler2);
-            }
-        }
-
-        public event System.EventHandler CommunicationFinished
-        {
-            add
-            {
-                System.EventHandler handler2;
-                System.EventHandler communicationFinished = this._communicationFinished;
-                do
-                {
-                    handler2 = communicationFinished;
-                    System.EventHandler handler3 = (System.EventHandler) System.Delegate.Combine(handler2, value);
-                    communicationFinished = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this._communicationFinished, handler3, handler2);
-                }
-                while (communicationFinished != handler2);
-            }
-            remove
-            {
-                System.EventHandler handler2;
-                System.EventHandler communicationFinished = this._communicationFinished;
-                do
-                {
-                    handler2 = communicationFinished;
-                    System.EventHandler handler3 = (System.EventHandler) System.Delegate.Remove(handler2, value);
-                    communicationFinished = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this._communicationFinished, handler3, handler2);
-                }
-                while (communicationFinished != handler2);
-            }
-        }
-
-        public event System.EventHandler NextJob
-        {
-            add
-            {
-                System.EventHandler handler2;
-                System.EventHandler nextJob = this._nextJob;
-                do
-                {
-                    handler2 = nextJob;
-                    System.EventHandler handler3 = (System.EventHandler) System.Delegate.Combine(handler2, value);
-                    nextJob = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this._nextJob, handler3, handler2);
-                }
-                while (nextJob != handler2);
-            }
-            remove
-            {
-                System.EventHandler handler2;
-                System.EventHandler nextJob = this._nextJob;
-                do
-                {
-                    handler2 = nextJob;
-                    System.EventHandler handler3 = (System.EventHandler) System.Delegate.Remove(handler2, value);
-                    nextJob = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this._nextJob, handler3, handler2);
-                }
-                while (nextJob != handler2);
-            }
-        }
-
-        public event System.EventHandler NoResponse
-        {
-            add
-            {
-                System.EventHandler handler2;
-                System.EventHandler noResponse = this._noResponse;
-                do
-                {
-                    handler2 = noResponse;
-                    System.EventHandler handler3 = (System.EventHandler) System.Delegate.Combine(handler2, value);
-                    noResponse = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this._noResponse, handler3, handler2);
-                }
-                while (noResponse != handler2);
-            }
-            remove
-            {
-                System.EventHandler handler2;
-                System.EventHandler noResponse = this._noResponse;
-                do
-                {
-                    handler2 = noResponse;
-                    System.EventHandler handler3 = (System.EventHandler) System.Delegate.Remove(handler2, value);
-                    noResponse = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this._noResponse, handler3, handler2);
-                }
-                while (noResponse != handler2);
-            }
-        }
-
-        public event System.EventHandler NoCommunication
-        {
-            add
-            {
-                System.EventHandler handler2;
-                System.EventHandler noCommunication = this._noCommunication;
-                do
-                {
-                    handler2 = noCommunication;
-                    System.EventHandler handler3 = (System.EventHandler) System.Delegate.Combine(handler2, value);
-                    noCommunication = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this._noCommunication, handler3, handler2);
-                }
-                while (noCommunication != handler2);
-            }
-            remove
-            {
-                System.EventHandler handler2;
-                System.EventHandler noCommunication = this._noCommunication;
-                do
-                {
-                    handler2 = noCommunication;
-                    System.EventHandler handler3 = (System.EventHandler) System.Delegate.Remove(handler2, value);
-                    noCommunication = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this._noCommunication, handler3, handler2);
-                }
-                while (noCommunication != handler2);
-            }
-        }
-
-        public event System.EventHandler UnrecognizedCommunication
-        {
-            add
-            {
-                System.EventHandler handler2;
-                System.EventHandler unrecognizedCommunication = this._unrecognizedCommunication;
-                do
-                {
-                    handler2 = unrecognizedCommunication;
-                    System.EventHandler handler3 = (System.EventHandler) System.Delegate.Combine(handler2, value);
-                    unrecognizedCommunication = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this._unrecognizedCommunication, handler3, handler2);
-                }
-                while (unrecognizedCommunication != handler2);
-            }
-            remove
-            {
-                System.EventHandler handler2;
-                System.EventHandler unrecognizedCommunication = this._unrecognizedCommunication;
-                do
-                {
-                    handler2 = unrecognizedCommunication;
-                    System.EventHandler handler3 = (System.EventHandler) System.Delegate.Remove(handler2, value);
-                    unrecognizedCommunication = System.Threading.Interlocked.CompareExchange<System.EventHandler>(ref this._unrecognizedCommunication, handler3, handler2);
-                }
-                while (unrecognizedCommunication != handler2);
-            }
-        }
 
         /// <summary>
         /// Null until the first recognised frame. Once set, only frames this device accepts are
@@ -357,8 +157,8 @@ namespace iHMSService.Logic
         {
             if (_noRespTimer != null)
                 _noRespTimer.Dispose();
-            if (_communicationFinished != null)
-                _communicationFinished(this, EventArgs.Empty);
+            if (CommunicationFinished != null)
+                CommunicationFinished(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -369,8 +169,8 @@ namespace iHMSService.Logic
         {
             if (_noRespTimer != null)
                 _noRespTimer.Dispose();
-            if (_nextJob != null)
-                _nextJob(this, EventArgs.Empty);
+            if (NextJob != null)
+                NextJob(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -380,8 +180,8 @@ namespace iHMSService.Logic
         {
             if (_noRespTimer != null)
                 _noRespTimer.Dispose();
-            if (_noResponse != null)
-                _noResponse(this, EventArgs.Empty);
+            if (NoResponse != null)
+                NoResponse(this, EventArgs.Empty);
         }
 
         protected void OnNoCommunication()
@@ -390,24 +190,24 @@ namespace iHMSService.Logic
             Port.close();
             if (_noRespTimer != null)
                 _noRespTimer.Dispose();
-            if (_noCommunication != null)
-                _noCommunication(this, EventArgs.Empty);
+            if (NoCommunication != null)
+                NoCommunication(this, EventArgs.Empty);
         }
 
         protected void OnDeviceFound(DefaultDevice device)
         {
             if (_noRespTimer != null)
                 _noRespTimer.Dispose();
-            if(_deviceFound != null)
-                _deviceFound(this, new DeviceFoundEventArgs(device));
+            if(DeviceFound != null)
+                DeviceFound(this, new DeviceFoundEventArgs(device));
         }
 
         protected void OnImageCheckSumReceived(UInt16 crc)
         {
             if (_noRespTimer != null)
                 _noRespTimer.Dispose();
-            if(_imageCheckSumReceived != null)
-                _imageCheckSumReceived(this, new ImageCheckSumReceivedEventArgs(crc));
+            if(ImageCheckSumReceived != null)
+                ImageCheckSumReceived(this, new ImageCheckSumReceivedEventArgs(crc));
         }
 
         protected void OnUnrecognizedCommunication()
@@ -415,8 +215,8 @@ namespace iHMSService.Logic
             Port.close();
             if (_noRespTimer != null)
                 _noRespTimer.Dispose();
-            if (_unrecognizedCommunication != null)
-                _unrecognizedCommunication(this, EventArgs.Empty);
+            if (UnrecognizedCommunication != null)
+                UnrecognizedCommunication(this, EventArgs.Empty);
         }
 
         protected void defaultSendData(byte[] data, bool withRespFlag)

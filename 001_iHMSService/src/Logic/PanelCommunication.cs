@@ -86,8 +86,8 @@ namespace iHMSService.Logic
                             case EJobUnit.Handshake:
                                 if (this._recvBuffer.Length > 5)
                                 {
-                                    if (this._recvBuffer[1] == (byte)0x00 && this._recvBuffer[2] == (byte)0x4F &&
-                                            this._recvBuffer[3] == (byte)0x4B && this._recvBuffer[4] == (byte)0x5F && this._recvBuffer[5] == (byte)0x56)
+                                    if (this._recvBuffer[1] == 0x00 && this._recvBuffer[2] == 0x4F &&
+                                            this._recvBuffer[3] == 0x4B && this._recvBuffer[4] == 0x5F && this._recvBuffer[5] == 0x56)
                                     {
                                         // Dequeue before OnNextJob so the next job is at the head.
                                         // DeviceFound is raised only after that job has been
@@ -132,11 +132,11 @@ namespace iHMSService.Logic
                             case EJobUnit.DisplayImageFigureUp:
                                 // A detected frame has at least five bytes, so index 1 is in range
                                 // before the length test.
-                                if (this._recvBuffer[1] == (byte)0x7b && this._recvBuffer.Length == 8)
+                                if (this._recvBuffer[1] == 0x7b && this._recvBuffer.Length == 8)
                                 {
                                     // Low byte first: bytes 2 and 3 of 0x34 and 0x12 give 0x1234.
                                     // The job stays queued, and no next job is started here.
-                                    ushort response = (ushort)(((int)this._recvBuffer[3] << 8) | this._recvBuffer[2]);
+                                    ushort response = (ushort)((this._recvBuffer[3] << 8) | this._recvBuffer[2]);
                                     OnImageCheckSumReceived(response);
                                 }
                                 break;
@@ -144,7 +144,7 @@ namespace iHMSService.Logic
                             case EJobUnit.WriteSequenceData:
                                 if(this._recvBuffer.Length > 5)
                                 {
-                                    if(this._recvBuffer[1] == (byte)0x90 && this._recvBuffer[2] == (byte)0x4F && this._recvBuffer[3] == (byte)0x4B)
+                                    if(this._recvBuffer[1] == 0x90 && this._recvBuffer[2] == 0x4F && this._recvBuffer[3] == 0x4B)
                                     {
                                         this.JobQueue.Dequeue();
                                         OnNextJob();
