@@ -129,7 +129,7 @@ namespace lcdButtonConfigParser.Xml.Elements {
                 if(AttrGraphics[i] == null) AttrGraphics[i] = "";
                 else
                 {
-                                        // Every slot that is set is passed to the missing-file log, whether or not the
+                    // Every slot that is set is passed to the missing-file log, whether or not the
                     // file is there.
                     logReader.addLogFileNotExists(AttrGraphics[i]);
                 }

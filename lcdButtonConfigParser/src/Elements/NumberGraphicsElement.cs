@@ -117,7 +117,7 @@ namespace lcdButtonConfigParser.Xml.Elements
             String[] names = { "Digit0", "Digit1", "Digit2", "Digit3", "Digit4", "Digit5", "Digit6", "Digit7", "Digit8", "Digit9", "Empty", "Minus", "Plus" };
             // Minus and Plus (indices 11 and 12) are optional: absent ones become empty strings
             // without a missing-attribute log.
-            for (int i = 0; i < Basic.NUM_GRAPHICS_COUNT + Basic.NUM_GRAPHICS_EXTRA_COUNT; i++)
+            for (int i = 0; i < AttrGraphics.Length; i++)
             {
                 if (AttrGraphics[i] == null)
                 {
@@ -126,7 +126,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                 }
                 else
                 {
-                                        // Every graphic path that was given is passed to addLogFileNotExists, which
+                    // Every graphic path that was given is passed to addLogFileNotExists, which
                     // receives each path.
                     logReader.addLogFileNotExists(AttrGraphics[i]);
                 }

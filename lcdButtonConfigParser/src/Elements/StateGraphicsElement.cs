@@ -88,7 +88,7 @@ namespace lcdButtonConfigParser.Xml.Elements
                 if (AttrGraphics[i] == null) { miss.Add(tmpStr[i]); AttrGraphics[i] = ""; }
                 else
                 {
-                                        // Every given path is queued; checkGraficsIntegrity later logs only those with
+                    // Every given path is queued; checkGraficsIntegrity later logs only those with
                     // no image found.
                     logReader.addLogFileNotExists(AttrGraphics[i]);
                 }
